@@ -1,0 +1,7 @@
+namespace Rendario.TrainingApps.Common
+{
+	public class Precompile
+	{
+		public static Target Target = Target.Emu;
+	}
+}

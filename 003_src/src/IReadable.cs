@@ -1,0 +1,7 @@
+namespace Rendario.Chess.CADB
+{
+    public interface IReadable
+    {
+        void ReadFrom(IBasicTypeReader ar);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Rendario.Chess.CADB
+{
+    public struct VolumeFATEntry
+    {
+        public int FileAddr;
+        public int HeapAddr;
+        public int Len;
+        public bool Modified;
+    }
+}

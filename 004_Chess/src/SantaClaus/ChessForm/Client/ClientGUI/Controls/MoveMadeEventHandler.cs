@@ -1,0 +1,4 @@
+namespace Rendario.Controls
+{
+	public delegate void MoveMadeEventHandler(object sender, MoveMadeEventArgs e);
+}

@@ -1,0 +1,82 @@
+using System.Collections;
+
+namespace Rendario.Chess.Gamer {
+	public struct Figures {
+		public static bool[] IsLong;
+
+		public static Hashtable Codes;
+		public static Hashtable Symbols;
+		
+		//Figures
+		public	const byte	Empty	= 0;
+		
+		public	const byte	Pawn	= 1;
+		public	const byte	Knight	= 2;
+		public	const byte	Bishop	= 3;
+		public	const byte	Rook	= 4;
+		public	const byte	Queen	= 5;
+		public	const byte	King	= 6;
+		public	const byte	UncastlingRook = 7;//rook withot castling right
+		
+//must be paired to Pawn, Knight, Bishop, Rook, UncastlingRook, Queen, King
+		public	const byte	WPawn	= 1;
+		public	const byte	WKnight	= 2;
+		public	const byte	WBishop	= 3;
+		public	const byte	WRook	= 4;
+		public	const byte	WQueen	= 5;
+		public	const byte	WKing	= 6;
+		public	const byte	WUncastlingRook = 7;
+		
+		public	const byte	BPawn	= 17;
+		public	const byte	BKnight	= 18;
+		public	const byte	BBishop	= 19;
+		public	const byte	BRook	= 20;
+		public	const byte	BQueen	= 21;
+		public	const byte	BKing	= 22;
+		public	const byte	BUncastlingRook = 23;
+		public	const byte	Obstacle= 32;
+
+          
+        static Figures() {
+            IsLong = new bool[] {   false,  //empty
+                                    false,  //pawn
+                                    false,  //knight
+                                    true ,  //bishop
+                                    true ,  //rook
+                                    true ,  //queen
+                                    false,  //king
+                                    true    //uncastling rook                                                                       
+                                 };
+
+            Codes = new Hashtable();
+            Codes.Add('p', BPawn   );
+            Codes.Add('n', BKnight );
+            Codes.Add('b', BBishop );
+            Codes.Add('r', BRook   );
+            Codes.Add('q', BQueen  );
+            Codes.Add('k', BKing   );
+            Codes.Add('P', WPawn   );
+            Codes.Add('N', WKnight );
+            Codes.Add('B', WBishop );
+            Codes.Add('R', WRook   );
+            Codes.Add('Q', WQueen  );
+            Codes.Add('K', WKing   );
+                                 
+            Symbols = new Hashtable();
+            Symbols.Add((byte)Pawn,   'P');
+            Symbols.Add((byte)Knight, 'N');
+            Symbols.Add((byte)Bishop, 'B');
+            Symbols.Add((byte)Rook,   'R');
+            Symbols.Add((byte)Queen,  'Q');
+            Symbols.Add((byte)King,   'K');
+            Symbols.Add((byte)UncastlingRook,   'R');
+            Symbols.Add((byte)BPawn,   'P');
+            Symbols.Add((byte)BKnight, 'N');
+            Symbols.Add((byte)BBishop, 'B');
+            Symbols.Add((byte)BRook,   'R');
+            Symbols.Add((byte)BQueen,  'Q');
+            Symbols.Add((byte)BKing,   'K');
+            Symbols.Add((byte)BUncastlingRook,   'R');
+        }
+	}
+}

@@ -1,0 +1,4 @@
+namespace Rendario.Chess.Gamer
+{
+	public delegate void EPDEntryReader (EPDEntry e);
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Rendario.TrainingApps.Player
+{
+	public class MoveEventArgs : EventArgs
+	{
+		public MoveEventArgs() {}
+	}
+}

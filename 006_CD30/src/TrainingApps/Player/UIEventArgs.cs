@@ -1,0 +1,29 @@
+using System;
+
+namespace Rendario.TrainingApps.Player
+{
+	public class UIEventArgs : EventArgs
+	{
+		private UICommands command;
+		private Object data;
+
+		public UIEventArgs(UICommands command, Object data)
+		{
+			this.command = command;
+			this.data    = data;
+		}
+		
+		//================================================================
+		public UICommands Command {
+			get { return command; }
+			set { command = value; }
+		}
+
+		//================================================================
+		public Object Data {
+			get { return data; }
+			set { data = value; }
+		}
+
+	}
+}
