@@ -2,7 +2,7 @@ using System;
 
 namespace Rendario.Chess.CADB
 {
-    public class Record
+    public class Record : IReadable
     {
         // MEMBERS
         private int KeyFieldNum;
@@ -47,6 +47,12 @@ namespace Rendario.Chess.CADB
             for(int i=0; i<Count; i++)
                 this[i].SetUndefined();
                 return this;
+        }
+
+        // reads the fields one after another
+        public void ReadFrom(IBasicTypeReader ar){
+            for(int i=0; i<Count; i++)
+                this[i].ReadFrom(ar);
         }
 
         public void SetGameReader(IGameReader reader)

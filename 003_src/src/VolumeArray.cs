@@ -158,7 +158,7 @@ namespace Rendario.Chess.CADB
         public override byte ReadByte()
         {
             byte[] a = new byte[1];
-            br.ReadBytesTo(a, 0, 1);
+            ReadBytesTo(a, 0, 1);
             return a[0];
         }
 

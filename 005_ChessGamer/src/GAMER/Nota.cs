@@ -712,7 +712,7 @@ namespace Rendario.Chess.Gamer
 					MaxCounter++;
 					player=(byte)(1-player);
 					break;
-				case ElementType.Variant:
+				case ElementType.OpVar:
 					SaveState(); // save state before OpenBracket
 					MS.Add(GeneratorConsts.OpenBracket);
 					Ant.Add(null); //
@@ -720,7 +720,7 @@ namespace Rendario.Chess.Gamer
 
 					// never touch player info because bracet are open and ignored while moving ahead
 					break;
-				case ElementType.Exit:
+				case ElementType.ClVar:
 					MS.Add(GeneratorConsts.CloseBracket);
 					Ant.Add(null);
 					MaxCounter++;
@@ -728,7 +728,7 @@ namespace Rendario.Chess.Gamer
 					//never touch player info because bracet are close and ignored while moving forth
 					LoadState(); // restore state after CloseBracket
 					break;
-				case ElementType.Comment:
+				case ElementType.Text:
 					byte before=(byte) e.text[0];
 					string res=e.text.Substring(1);;
 

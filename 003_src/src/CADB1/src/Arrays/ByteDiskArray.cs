@@ -15,5 +15,24 @@ namespace Rendario.Chess.CADB
 		{
 			SetRecSize(1);
 		}
+
+		/// <summary>
+		/// Reads count objects of type from the byte at position on
+		/// </summary>
+		public void ReadTo(int position, Type type, IReadable[] buffer, int count)
+		{
+			Seek(position);
+			for (int i = 0; i < count; i++)
+				ReadTo(buffer[i] = (IReadable)Activator.CreateInstance(type));
+		}
+
+		/// <summary>
+		/// Reads nBytes bytes from the byte at position on
+		/// </summary>
+		public void ReadBytesTo(int position, byte[] target, int offset, int nBytes)
+		{
+			Seek(position);
+			ReadBytesTo(target, offset, nBytes);
+		}
 	}
 }
