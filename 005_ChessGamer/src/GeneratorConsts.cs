@@ -28,16 +28,18 @@ namespace Rendario.Chess.Gamer
 		// Initial en'passant cell
 		protected const byte initialEnPassant = 0x00;
 
-		// First figure-determined point in the nH2L table
-		protected static int[] FirstSquare = new int[]{1, 0, 2, 3, 4, 5, 6, 9, 17, 25, 11, 13, 0, 0, 7, 8};
-		// Last figure-determined point in the nH2L table
-		protected static int[] LastSquare = new int[]{1, 1, 2, 3, 4, 5, 6, 9, 24, 24, 12, 14, 1, 1, 7, 8};
-		// First direction
-		protected static int[] DirectionsL = new int[]{-1, -1, 0, 2, 1, 0, 3, -1, -1, -1, 5, 5, -1, -1, -1, -1};
+		// Piece indexes (black +16): pawns 0-7, knights 8-9, bishops 10 (light squares) and 11 (dark),
+		// castling rooks 12 (h-file) and 13 (a-file), queen 14, king 15
+		// First piece index of a figure (figure & 15) in PlaceFigure
+		protected static int[] FirstSquare = new int[]{1, 0, 8, 10, 12, 14, 15, 12, 0, 1, 1, 1, 1, 1, 1, 1};
+		// Last piece index of a figure (figure & 15) in PlaceFigure
+		protected static int[] LastSquare = new int[]{0, 7, 9, 11, 13, 14, 15, 13, 7, 0, 0, 0, 0, 0, 0, 0};
+		// First direction in FigureDirections of a figure (figure & 15), -1 - no long directions
+		protected static int[] DirectionsL = new int[]{-1, -1, -1, 4, 0, 0, 0, 0, -1, -1, -1, -1, -1, -1, -1, -1};
 		// Last direction
-		protected static int[] DirectionsH = new int[]{-1, -1, 0, 2, 1, 1, 7, -1, -1, -1, 6, 6, -1, -1, -1, -1};
-		// Figure directions
-		protected static int[] FigureDirections = new int[]{14, 2, -2, -14, 31, 17, -17, -31};
+		protected static int[] DirectionsH = new int[]{-1, -1, -1, 7, 3, 7, 7, 3, -1, -1, -1, -1, -1, -1, -1, -1};
+		// Figure directions on the 0x88 board: straight 0-3, diagonal 4-7
+		protected static int[] FigureDirections = new int[]{1, 16, -1, -16, 15, 17, -15, -17};
 		// Pawn forward directions
 		protected static int[] PawnMoveDirections = new int[]{16, 32};
 		// Pawn attack directions
@@ -46,40 +48,40 @@ namespace Rendario.Chess.Gamer
 		protected static int[] KnightDirections = new int[]{33, 18, -14, -31, -33, -18, 14, 31};
 		
 		// nG definition. Gi1[i] and Gi2[i] give beginning and end of series 
-		// in CalcAttackedForSq
-		protected static int[]  Gi1 = new int[]{61, 58, 60, 45, 53, 40, 24,   1, 2, 6,  8, 12, 20, 21, 22, 23, 
-												61, 60, 62, 45, 53, 48, 24,   1, 2, 6,  8, 12, 20, 21, 22, 23};
-		protected static int[]  Gi2 = new int[]{62, 59, 60, 52, 61, 47, 31,  23, 3, 7, 13, 20, 21, 22, 22, 23,
-												62, 61, 62, 52, 61, 51, 31,  23, 3, 7, 13, 20, 21, 22, 22, 23};
-		protected static int[]  QqCC = new int[]{0, 14, 2, -2, -14, -31, -17, 17, 31, 33, 18, 8, 7, 16, 15, -15, -16, -7, -8, -18, -33}; 
+		// in IsSqAttacked for the figure i: pawn, knight, bishop, rook, queen, king
+		protected static int[]  Gi1 = new int[]{0, 1, 3, 15, 11, 11, 11};
+		protected static int[]  Gi2 = new int[]{0, 2, 10, 18, 14, 18, 18};
+		protected static int[]  QqCC = new int[]{0, 15, 17, 33, 18, -14, -31, -33, -18, 14, 31, 1, 16, -1, -16, 15, 17, -15, -17}; 
 		
-		// Cell shifts for pieces. QqCC[nG[i]] forms a table of legal moves
-		protected static int[]  PawnDir  = new int[]{13, 15, 14, 0, 15, 16, 17};
-		protected static int[]  Step2Squares = new int[]{0, 24, 24, 24, 16, 16, 24, 24};
-		protected static int[]  PPSquares = new int[]{72, 89, 1, 9, 25, 144, 128, 137, 153, 201};
+		// Pawn steps, rows of the double step and rows of the promotion for white and black
+		protected static int[]  PawnDir  = new int[]{16, -16};
+		protected static int[]  Step2Squares = new int[]{0x10, 0x60};
+		protected static int[]  PPSquares = new int[]{0x70, 0x00};
 
 		// Initial set of game pieces
-		protected static byte[] initialPiece = new byte[]{ 0x01, 0x02, 0x03, 0x04, Figures.Flags.King, 0x05,
-															   0x06, 0x07, 0x09, 0x09, 0x09, 0x09, 0x09, 0x09,
-															   0x09, 0x09, 0x0B, 0x0B, 0x0A, 0x0A, 0x0C, 0x0D,
-															   0x11, 0x12, 0x13, 0x14, Figures.Flags.King, 0x15,
-															   0x16, 0x17};
+		protected static byte[] initialPiece = new byte[]{ 0x01, 0x01, 0x01, 0x01, 0x01, 0x01, 0x01, 0x01,
+															   0x02, 0x02, 0x03, 0x03, 0x07, 0x07, 0x05, Figures.King,
+															   0x11, 0x11, 0x11, 0x11, 0x11, 0x11, 0x11, 0x11,
+															   0x12, 0x12, 0x13, 0x13, 0x17, 0x17, 0x15, Figures.BKing};
 
 		// Positions of pieces at the initial move from initialPiece.
-		protected static byte[] initialPlace = new byte[]{0x00, 0x0E, 0x01, 0x02, Figures.Flags.King, 0x03,
-															  0x0F, 0x10, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D,
-															  0x10, 0x11, 0x18, 0x19, 0x1A, 0x1B, 0x1C, 0x1D,
-															  0x70, 0x7E, 0x71, 0x72, Figures.Flags.King, 0x73,
-															  0x7F, 0x00};
+		protected static byte[] initialPlace = new byte[]{0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17,
+															  0x01, 0x06, 0x05, 0x02, 0x07, 0x00, 0x03, 0x04,
+															  0x60, 0x61, 0x62, 0x63, 0x64, 0x65, 0x66, 0x67,
+															  0x71, 0x76, 0x72, 0x75, 0x77, 0x70, 0x73, 0x74};
 		
-		protected static Move OpenBracket = new Move(0x0100, 0xFF, (byte)Figures.Codes['('],0,0);
-		protected static Move CloseBracket = new Move(0x0000, 0xFF, (byte)Figures.Codes[')'],0,0);
+		// SqPc of the variant brackets in MS
+		protected const ushort OpenBracket = Masks.Open;
+		protected const ushort CloseBracket = Masks.Close;
 		// Empty move
-		protected static Move NullMove = new Move(0,0);
+		protected static Move NullMove = new Move(Masks.Null,0,0);
 		// Hashtable of pieces attacking a cell
 		protected static Hashtable AttackTab = new Hashtable();
 
-		
+		static GeneratorConsts()
+		{
+			SetAttackTab();
+		}
 			
 		// Creates a hashtable of pieces potentially
 		// attacking targeted cell AttackTab [cell][iPc]

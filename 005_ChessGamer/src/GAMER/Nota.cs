@@ -684,7 +684,7 @@ namespace Rendario.Chess.Gamer
 	
 		public void GameAddStop() {
 			NotationFormed=false;
-			MS.Add(GeneratorConsts.CloseBracket);
+			MS.Add(new Move(GeneratorConsts.CloseBracket,0,0));
 			Ant.Add(null); // empty strings aren't memorising
 			MaxCounter++;
 			Counter=0;
@@ -698,7 +698,7 @@ namespace Rendario.Chess.Gamer
 		public void GameReset() {
 			ResetCommented();			
 			MS.Clear();
-			MS.Add(GeneratorConsts.OpenBracket);
+			MS.Add(new Move(GeneratorConsts.OpenBracket,0,0));
 			MaxCounter=0;
 			Ant.Clear();
 			Ant.Add(null); // empty strings aren't memorising
@@ -714,14 +714,14 @@ namespace Rendario.Chess.Gamer
 					break;
 				case ElementType.OpVar:
 					SaveState(); // save state before OpenBracket
-					MS.Add(GeneratorConsts.OpenBracket);
+					MS.Add(new Move(GeneratorConsts.OpenBracket,0,0));
 					Ant.Add(null); //
 					MaxCounter++;
 
 					// never touch player info because bracet are open and ignored while moving ahead
 					break;
 				case ElementType.ClVar:
-					MS.Add(GeneratorConsts.CloseBracket);
+					MS.Add(new Move(GeneratorConsts.CloseBracket,0,0));
 					Ant.Add(null);
 					MaxCounter++;
 

@@ -117,8 +117,8 @@ namespace Rendario.Chess.Gamer
 				place[Generator.h1RookSquare]=p;
 			}
 
-			if ( (piece[Generator.a8RookSquare]==0x17 && place[Generator.a8RookSquare]!=0x38) ||
-				(piece[Generator.h8RookSquare]==0x17 && place[Generator.h8RookSquare]!=0x3f) )
+			if ( (piece[Generator.a8RookSquare]==0x17 && place[Generator.a8RookSquare]!=0x70) ||
+				(piece[Generator.h8RookSquare]==0x17 && place[Generator.h8RookSquare]!=0x77) )
 			{
 				byte p=place[Generator.a8RookSquare];
 				place[Generator.a8RookSquare]=place[Generator.h8RookSquare];
@@ -884,6 +884,7 @@ namespace Rendario.Chess.Gamer
 			// still there is castling info
 			int k2=str.IndexOf(' ',i);
 			string castString = str.Substring(i,k2-i);
+			// The right goes to the index of its rook (12 h-file, 13 a-file), ToBoard puts the rook there
 			for (k=0;k<castString.Length;k++) 
 			{
 				switch (castString[k])
@@ -891,11 +892,11 @@ namespace Rendario.Chess.Gamer
 					case 'K':
 						if (place[12]==0x07) piece[12]=0x07;
 						else 
-							if (place[13]==0x07) piece[13]=0x07;
+							if (place[13]==0x07) piece[12]=0x07;
 							else break;
 						break;
 					case 'Q':
-						if (place[12]==0x00) piece[12]=0x07;
+						if (place[12]==0x00) piece[13]=0x07;
 						else 
 							if (place[13]==0x00) piece[13]=0x07;
 							else break;
@@ -903,11 +904,11 @@ namespace Rendario.Chess.Gamer
 					case 'k':
 						if (place[28]==0x77) piece[28]=0x17;
 						else 
-							if (place[29]==0x77) piece[29]=0x17;
+							if (place[29]==0x77) piece[28]=0x17;
 							else break;
 						break;
 					case 'q':
-						if (place[28]==0x70) piece[28]=0x17;
+						if (place[28]==0x70) piece[29]=0x17;
 						else 
 							if (place[29]==0x70) piece[29]=0x17;
 						break;

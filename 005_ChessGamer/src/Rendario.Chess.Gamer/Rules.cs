@@ -178,6 +178,94 @@ namespace Rendario.Chess.Gamer
 		}
 
 		/// <summary>
+		/// Makes a trial move on the board, which UndoRMove takes back.
+		/// The player to move stays the same
+		/// </summary>
+		/// <param name="from">The source square for the move</param>
+		/// <param name="to">The destination square</param>
+		private void MakeRMove (byte from, byte to)
+		{
+			byte index=board[from+8];
+			byte fig=board[from];
+			// The en'passant capture takes the pawn beside
+			targetCell=to;
+			if ((fig&15)==0x01 && enPassant!=0 && to==enPassant)
+				targetCell=(byte)((from&0x70)|(to&7));
+			targetIndex=board[targetCell+8];
+			lastMove=new RMove(from,to,fig,board[targetCell]);
+			if (lastMove.target!=0)
+			{
+				board[targetCell]=0;
+				board[targetCell+8]=0;
+				place[targetIndex]=0x88;
+			}
+			board[from]=0;
+			board[from+8]=0;
+			board[to]=fig;
+			board[to+8]=index;
+			place[index]=to;
+
+			// The moving king or castling rook takes the castling ability
+			uncastling1=-1;
+			uncastling2=-1;
+			int r=fig&16;
+			if ((fig&15)==0x06)
+			{
+				if ((piece[12+r]&15)==0x07) {uncastling1=12+r; piece[12+r]=(byte)(0x04|r);}
+				if ((piece[13+r]&15)==0x07) {uncastling2=13+r; piece[13+r]=(byte)(0x04|r);}
+			}
+			else if ((piece[index]&15)==0x07)
+			{
+				uncastling1=index;
+				piece[index]=(byte)(0x04|r);
+			}
+
+			// Castling moves the rook too
+			bReturnRook=(fig&15)==0x06 && (from-to==2 || to-from==2);
+			if (bReturnRook)
+			{
+				int rf=(to&0x70)|(to>from ? 7 : 0), rt=(from+to)>>1;
+				board[rt]=board[rf];
+				board[rt+8]=board[rf+8];
+				place[board[rt+8]]=(byte)rt;
+				board[rf]=0;
+				board[rf+8]=0;
+			}
+		}
+
+		/// <summary>
+		/// Takes back the trial move of MakeRMove
+		/// </summary>
+		private void UndoRMove ()
+		{
+			byte from=lastMove.from, to=lastMove.to;
+			byte index=board[to+8];
+			if (bReturnRook)
+			{
+				int rf=(to&0x70)|(to>from ? 7 : 0), rt=(from+to)>>1;
+				board[rf]=board[rt];
+				board[rf+8]=board[rt+8];
+				place[board[rf+8]]=(byte)rf;
+				board[rt]=0;
+				board[rt+8]=0;
+			}
+			if (uncastling1>=0) piece[uncastling1]=(byte)(piece[uncastling1]|0x07);
+			if (uncastling2>=0) piece[uncastling2]=(byte)(piece[uncastling2]|0x07);
+
+			board[from]=lastMove.figure;
+			board[from+8]=index;
+			place[index]=from;
+			board[to]=0;
+			board[to+8]=0;
+			if (lastMove.target!=0)
+			{
+				board[targetCell]=lastMove.target;
+				board[targetCell+8]=targetIndex;
+				place[targetIndex]=targetCell;
+			}
+		}
+
+		/// <summary>
 		/// Generates the legal pawn's moves
 		/// </summary>
 		/// <param name="cell">The square, which the pawn occupies</param>

@@ -104,6 +104,22 @@ namespace Rendario.Chess.Gamer {
 			else return false;
 		}
 
+		// Takes the best move ("bm" as figure, source and destination, e.g. Ng1f3),
+		// the id and the points of the entry
+		protected void ProcessCommand(string command, string param) {
+			switch (command) {
+				case "bm":
+					bestMove=new RMove(param);
+					break;
+				case "id":
+					id=param;
+					break;
+				case "points":
+					points=Convert.ToInt32(param);
+					break;
+			}
+		}
+
 		private static int defaultPoints=10;
 	}
 }

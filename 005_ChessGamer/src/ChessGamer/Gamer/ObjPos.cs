@@ -91,8 +91,8 @@ namespace Rendario.Chess.Gamer
 			VariantLevel=0;
 			BoardStatus=0;
 			MS.Clear();
-			MS.Add(GeneratorConsts.OpenBracket);
-			MS.Add(GeneratorConsts.CloseBracket);
+			MS.Add(new Move(GeneratorConsts.OpenBracket,0,0));
+			MS.Add(new Move(GeneratorConsts.CloseBracket,0,0));
 
 			Ant.Clear();
 			Ant.Add(null);
@@ -320,9 +320,9 @@ namespace Rendario.Chess.Gamer
 		public void OpenVariantAfter() { 
 			PushStack(); //из предыдущего варианта, если он был открыт
 			Counter=LC[LnCur+1];
-			ToStream(GeneratorConsts.OpenBracket);
+			ToStream(new Move(GeneratorConsts.OpenBracket,0,0));
 			Counter++;
-			ToStream(GeneratorConsts.CloseBracket);
+			ToStream(new Move(GeneratorConsts.CloseBracket,0,0));
 			int LnLast=LnCur;
 			LnTotal=LnLast;
 			LnStart=LnLast+1;
@@ -363,6 +363,16 @@ namespace Rendario.Chess.Gamer
 			Counter=VStack[VariantLevel].ThisCnt;	
 		}
 		
+//раздвигает MS и Ant на n мест в позиции Counter, сдвигая указатели LC после текущего хода
+		protected void Sdvig(int n) {
+			for (int i=0;i<n;i++) {
+				MS.Insert(Counter,NullMove);
+				Ant.Insert(Counter,null);
+			}
+			MaxCounter+=n;
+			for (int i=LnCur+1;i<=LnTotal+1;i++) if (LC[i]>=Counter) LC[i]+=n;
+		}
+
 //пихает выбранный ход mv в Stream (MS)	
 		public void ToStream(Move mv) {
 			Sdvig(1);

@@ -207,7 +207,7 @@ namespace Rendario.Chess.Gamer
 			get {
 				string str = FromLet.ToString() + FromDig.ToString() + ToLet.ToString() + ToDig.ToString();
 				if (FPromotion)
-					str = str + ('=' + (char) Figures.Symbols[Piece]);
+					str = str + ("=" + (char) Figures.Symbols[Piece]);
 				return str;
 				}
 		}
@@ -218,7 +218,7 @@ namespace Rendario.Chess.Gamer
 		public string LongString { get {
 			string str = FromLet.ToString() + FromDig.ToString() + ToLet.ToString() + ToDig.ToString();
 			if (FPromotion)
-				str = str + ('=' + Char.ToLower((char) Figures.Symbols[Piece]));
+				str = str + ("=" + Char.ToLower((char) Figures.Symbols[Piece]));
 			return str; }
 		}
 

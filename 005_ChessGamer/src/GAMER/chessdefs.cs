@@ -1,4 +1,0 @@
-namespace Rendario.Chess.Gamer
-{
-	public delegate void EPDEntryReader (EPDEntry e);
-}
