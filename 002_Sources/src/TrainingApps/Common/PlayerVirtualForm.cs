@@ -796,20 +796,20 @@ namespace Rendario.TrainingApps.Common
 		{
 			switch (e.Command)
 			{
-				case UICommands.NewPosition:
+				case UICommands.BoardRedraw:
 				{
 					board.Position = (Rules)e.Data;
 					break;
 				}
 
-				case UICommands.MakeMove:
+				case UICommands.AnimateMove:
 				{
 					Move mv = (Move)e.Data;
 					board.AnimateMove(mv);
 					break;
 				}
 
-				case UICommands.MoveError:
+				case UICommands.Wrong:
 				{
 					infoLabel.Text = Manager.LocaleManager["WRONG"] + '!';
 					infoText = InfoText.Wrong;
@@ -818,7 +818,7 @@ namespace Rendario.TrainingApps.Common
 					break;
 				}
 
-				case UICommands.MoveRight:
+				case UICommands.Right:
 				{
 					infoLabel.Text = Manager.LocaleManager["RIGHT"] + '!';
 					infoText = InfoText.Right;
@@ -831,13 +831,13 @@ namespace Rendario.TrainingApps.Common
 					break;
 				}
 
-				case UICommands.RemoveMarkers:
+				case UICommands.HidePrompts:
 				{
 					board.Markers = null;
 					break;
 				}
 
-				case UICommands.AddMarkers:
+				case UICommands.ShowPrompt:
 				{
 					Prompt prompt = (Prompt)e.Data;
 					bool blinkStarted = false;
@@ -848,14 +848,14 @@ namespace Rendario.TrainingApps.Common
 
 						switch (item.kind)
 						{
-							case Tags.PromptItemKinds.CellToBlink:
+							case Player.Tags.PromptItemKinds.Blink:
 							{
 								board.BlinkCell((byte)item.data);
 								blinkStarted = true;
 								break;
 							}
 
-							case Tags.PromptItemKinds.MarkerString:
+							case Player.Tags.PromptItemKinds.Markers:
 							{
 								string str = (string)item.data;
 								Marker [] markers = Marker.ParseString(str);
@@ -887,7 +887,7 @@ namespace Rendario.TrainingApps.Common
 					break;
 				}
 
-				case UICommands.JustMessage:
+				case UICommands.ShowRightAnswer:
 				{
 					MessageBox.Show("Right answer : " + (string)e.Data, "Answer");
 					DelayAndContinue(100);

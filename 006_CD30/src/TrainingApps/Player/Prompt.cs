@@ -40,6 +40,23 @@ namespace Rendario.TrainingApps.Player
 
 
 	// ==========================================================================
+	// PromptItem class. One part of a prompt: a markers string or a cell to blink.
+	// ==========================================================================
+	public class PromptItem
+	{
+		public Tags.PromptItemKinds kind;
+		public object data;
+
+		public PromptItem(Tags.PromptItemKinds kind, object data) {
+			this.kind = kind;
+			this.data = data;
+		}
+	}
+
+
+
+
+	// ==========================================================================
 	// Prompt Data Container
 	// ==========================================================================
 	internal class PromptDataContainer

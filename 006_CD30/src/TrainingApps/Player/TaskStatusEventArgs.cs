@@ -6,11 +6,17 @@ namespace Rendario.TrainingApps.Player
 	{
 		String id;
 		String caption;
+		bool status;
 
 		public TaskStatusEventArgs(String id, String caption)
 		{
 			this.id      = id;
 			this.caption = caption;
+		}
+
+		public TaskStatusEventArgs(bool status)
+		{
+			this.status = status;
 		}
 
 
@@ -25,6 +31,13 @@ namespace Rendario.TrainingApps.Player
 		public String Caption {
 			get { return caption; }
 			set { caption = value; }
+		}
+
+
+		//================================================================
+		public bool Status {
+			get { return status; }
+			set { status = value; }
 		}
 
 	}

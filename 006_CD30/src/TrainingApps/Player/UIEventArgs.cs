@@ -4,6 +4,7 @@ namespace Rendario.TrainingApps.Player
 {
 	public class UIEventArgs : EventArgs
 	{
+		internal Tags.Tag Tag;
 		private UICommands command;
 		private Object data;
 
@@ -21,6 +22,12 @@ namespace Rendario.TrainingApps.Player
 
 		//================================================================
 		public Object Data {
+			get { return data; }
+			set { data = value; }
+		}
+
+		//================================================================
+		public Object CommandArgs {
 			get { return data; }
 			set { data = value; }
 		}
