@@ -291,6 +291,10 @@ namespace Rendario.Controls
 			if (pcsBitmap != null) pcsBitmap.Dispose();
 
 			pcsBitmap = new Bitmap(pcsBitmapStr);
+			// a copy with alpha: Mono keys no colour in a 32bppRgb bitmap read from a file
+			Bitmap copy = new Bitmap(pcsBitmap);
+			pcsBitmap.Dispose();
+			pcsBitmap = copy;
 			pcsSize = pcsBitmap.Height;
 			imgAttr = new ImageAttributes();
 			imgAttr.SetColorKey(pcsBitmap.GetPixel(0, 0), pcsBitmap.GetPixel(0, 0));

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -80,6 +81,58 @@ namespace Rendario.Controls
 		private Rectangle bounds;
 		// end point for next element
 		private Point endPoint;
+
+		/// <summary>
+		/// Lays the text out by words from the start point, a line that reaches the right edge
+		/// goes on at the left edge
+		/// </summary>
+		/// <param name="g">Graphical context to measure the text</param>
+		/// <param name="text">Text</param>
+		/// <param name="font">Font</param>
+		/// <param name="brush">Brush</param>
+		/// <param name="start">Where the text begins (the end point of the element before)</param>
+		/// <param name="left">Left edge of the lines</param>
+		/// <param name="right">Right edge of the lines</param>
+		public TextElement(Graphics g, string text, Font font, Brush brush, Point start, int left, int right)
+		{
+			this.text = text;
+			this.font = font;
+			this.brush = brush;
+			ArrayList list = new ArrayList();
+			bounds = new Rectangle(start, new Size(0, 0));
+			region = new Region(bounds);
+			int x = start.X;
+			int y = start.Y;
+			string line = "";
+			foreach (string word in text.Split(new char[] {' ', '\t', '\n', '\r'}))
+			{
+				if (word.Length == 0) continue;
+				string s = (line.Length == 0) ? word : line + " " + word;
+				if (x + (int)g.MeasureString(s, font).Width > right && (line.Length > 0 || x > left))
+				{
+					// the word goes to the next line
+					if (line.Length > 0) AddFragment(list, g, line, x, y);
+					x = left;
+					y += font.Height;
+					s = word;
+				}
+				line = s;
+			}
+			if (line.Length > 0) x = AddFragment(list, g, line, x, y);
+			fragments = (StringAndPos[])list.ToArray(typeof(StringAndPos));
+			endPoint = new Point(x + font.Height / 3, y);
+		}
+
+		// adds a line of the text, returns its right end
+		private int AddFragment(ArrayList list, Graphics g, string line, int x, int y)
+		{
+			list.Add(new StringAndPos(line, x, y));
+			Rectangle r = new Rectangle(x, y, (int)g.MeasureString(line, font).Width, font.Height);
+			if (list.Count == 1) bounds = r;
+			else bounds = Rectangle.Union(bounds, r);
+			region.Union(r);
+			return r.Right;
+		}
 
 		/// <summary>
 		/// Return coordinates of the end of text

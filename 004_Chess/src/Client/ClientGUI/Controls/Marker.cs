@@ -9,7 +9,7 @@ namespace Rendario.Controls
 		protected MarkerType type;
 		protected MarkerColor color;
 
-		protected static Pen[] pens={new Pen(Color.Red), new Pen(Color.Lime), new Pen(Color.Yellow), new Pen(Color.Blue)};
+		protected static Pen[] pens={new Pen(Color.Red), new Pen(Color.Lime), new Pen(Color.Yellow), new Pen(Color.Blue), new Pen(Color.Orange)};
 		protected static string colorSymbols="ADIC";
 		protected static string typeSymbols="SO+*D-RX";
 		
@@ -184,12 +184,12 @@ namespace Rendario.Controls
 
 	public enum LineMarkerType
 	{
-		Dash=1, DashDot, Solid1, Solid2, Solid4, Solid6, Solid8
+		Dash=1, DashDot, Solid1, Solid2, Solid4, Solid6, Solid8, Arrow
 	}
 
 	public enum MarkerColor
 	{
-		Red, Green, Yellow, Blue
+		Red, Green, Yellow, Blue, Orange
 	}
 
 	public class CellMarker : Marker
