@@ -4,7 +4,6 @@ using System.Drawing;
 
 using Rendario.Utility;
 using Rendario.Controls;
-using Rendario.TrainerInterface;
 
 namespace Rendario.TrainingApps.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Rendario.Chess.Trainer;
 using Rendario.Chess.Gamer;
 
 namespace Rendario.TrainingApps.Common

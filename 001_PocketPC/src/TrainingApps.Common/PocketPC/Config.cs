@@ -6,7 +6,8 @@ namespace Rendario.TrainingApps.Common
 	{
 		Pocket,
 		Emu,
-		Desktop
+		Desktop,
+		WM
 	}
 
 	public class Config

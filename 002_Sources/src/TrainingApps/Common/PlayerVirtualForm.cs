@@ -5,10 +5,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using Rendario.Utility;
 using Rendario.Controls;
-using Rendario.CADB;
+using Rendario.Chess.CADB;
 using Rendario.TrainingApps.Player;
 using Rendario.Chess.Gamer;
-using Rendario.Common;
 
 //
 // Виртуальная форма - страница для запуска процесса проигрывания упражнения
@@ -490,18 +489,18 @@ namespace Rendario.TrainingApps.Common
 			timeLabel = new Label();
 			timeLabel.Location = new Point(191, board.Bottom - 2);
 			timeLabel.Size = new Size(57, 13);
-			timeLabel.Font = new Font("System", 9, FontStyle.Bold);
+			timeLabel.Font = new Font("System", 8, FontStyle.Bold);
 			timeLabel.TextAlign = ContentAlignment.TopRight;
 
 			scoreLabel = new Label();
 			scoreLabel.Location = new Point(191, timeLabel.Bottom);
 			scoreLabel.Size = new Size(57, 13);
-			scoreLabel.Font = new Font("System", 9, FontStyle.Bold);
+			scoreLabel.Font = new Font("System", 8, FontStyle.Bold);
 			scoreLabel.TextAlign = ContentAlignment.TopRight;
 
 			infoLabel = new Label();
 			infoLabel.Location = new Point(0, board.Bottom - 1);
-			infoLabel.Font = new Font("System", 9, FontStyle.Bold);
+			infoLabel.Font = new Font("System", 8, FontStyle.Bold);
 			infoLabel.Size = new Size(140, 14);
 			infoLabel.TextAlign = ContentAlignment.TopCenter;
 			infoLabel.ForeColor = Color.MediumBlue;
