@@ -116,7 +116,7 @@ namespace Rendario.Tests
 		}
 
 		const string Pgn = "[Event \"Test\"]\n[White \"A\"]\n\n1. e4 {%16<task/>} e5 (1... c5 2. Nf3 (2. c3) d6) 2. Nf3 {good} Nc6\n3. Bb5 a6 *\n\n"
-			+ "[FEN \"7k/8/8/8/8/8/8/4K2R b K - 0 1\"]\n\n1... Kg7 2. O-O *\n\n[Event \"Bad\"]\n\n1. e4 e5 2. Ke3 *\n";
+			+ "[FEN \"r3k3/8/8/8/8/8/8/4K2R b Kq - 0 1\"]\n\n1... O-O-O 2. O-O Rd2 3. Rf8+ Rd8 *\n\n[Event \"Bad\"]\n\n1. e4 e5 2. Ke3 *\n";
 		const string Notation = "[...] 1.e4 e5 (1...c5 2.Nf3 (2.c3) d6) 2.Nf3 good Nc6 3.Bb5 a6";
 
 		static string Flat(ElementData[] els)
@@ -156,7 +156,10 @@ namespace Rendario.Tests
 			// a game from a FEN, black to move
 			Assert.Equal(ErrorType.Ok, n.ReadNextPGN());
 			Assert.Equal(1, n.MovesOffset);
-			Assert.Equal("( Kg7 0-0 ) ", n.MSString);
+			Assert.Equal("( 0-0-0 0-0 Rd2 Rf8+ Rd8 ) ", n.MSString);
+			n.SavePGN(file);
+			Assert.Contains("1...0-0-0 2.0-0 Rd2 3.Rf8+ Rd8 *", File.ReadAllText(file));
+			Assert.Equal(n.MSString, ReadPgn(File.ReadAllText(file)).MSString);
 			Assert.Equal(ErrorType.Invalid, n.ReadNextPGN());
 			Assert.Equal(ErrorType.EOF, n.ReadNextPGN());
 			n.ClosePGNFile();

@@ -342,7 +342,7 @@ namespace Rendario.Chess.Gamer
 							}
 						}
 					}
-					else if(firstletter) { // regular move
+					if(firstletter) { // regular move
 						fen=false;						
 
 						int nxt=i+1;

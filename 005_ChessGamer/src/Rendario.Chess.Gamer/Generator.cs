@@ -135,7 +135,10 @@ namespace Rendario.Chess.Gamer
 
 				byte Sq=place[i];	
 				if ((Sq&0x88)!=0)				// Edge - don't draw it 
+				{
+					piece[i]=0;				// a rook slot left empty by the correction above
 					continue;
+				}
 							
 				// Converting castling rooks and flagged pawns to plain figures
 					switch (bf)
