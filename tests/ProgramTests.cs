@@ -125,7 +125,7 @@ namespace Rendario.Tests
 					new object[] { new MouseEventArgs(MouseButtons.Left, 1, (sq[0] - 'a') * cell + cell / 2, ('8' - sq[1]) * cell + cell / 2, 0) });
 		}
 
-		// solves the first exercise (Captures: 1.e4 d5, exd5) after wrong moves
+		// solves the first exercise (Captures: exd5 after 1.e4 d5) after wrong moves
 		void SolveFirst(params string[] wrong)
 		{
 			Open("Practice", 0, 0);
@@ -168,6 +168,7 @@ namespace Rendario.Tests
 			Assert.True(Wait(delegate { return !board.Locked && board.Markers != null; }));
 			Move("e4", "d5");
 			Assert.True(Wait(delegate { return Shown("Right!") != null; }));
+			Assert.NotNull(Shown("1.exd5 "));
 			Assert.True(Wait(delegate { return Shown("End of exercise") != null; }));
 			Assert.NotNull(Shown("5/10"));
 			Assert.Equal(new int[] { 5, 10, 1 }, new int[] { Saved(0).Score, Saved(0).Total, Saved(0).Penalty });
@@ -182,7 +183,7 @@ namespace Rendario.Tests
 			Assert.Equal("Exercise 2", host.Text);
 			Move("d5", "c7");
 			Assert.True(Wait(delegate { return Shown("Right!") != null; }));
-			Idle();	// Kd7 played
+			Assert.True(Wait(delegate { return Shown("1.Nc7+ Kd7 ") != null; }));
 			Menu("Previous exercise");
 			Assert.Equal("Exercise 1", host.Text);
 			Idle();
@@ -266,14 +267,13 @@ namespace Rendario.Tests
 		[Fact]
 		public void NotationFormShowsTheExercisesMoves()
 		{
-			Open("Practice", 0, 0);
-			Idle();	// d5 played
+			SolveFirst();
 			Menu("Notation");
 			Assert.NotNull(Shown("Exercise 1"));
 			string moves = "";
 			foreach (Rendario.Controls.Element e in Find<Notation>().Elements)
 				if (e is MoveElement) moves += ((MoveElement)e).Text;
-			Assert.Contains("e4d5", moves);
+			Assert.Contains("exd5", moves);
 			Menu("Back");
 			Assert.NotNull(Find<Board>());
 		}
