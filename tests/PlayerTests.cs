@@ -118,6 +118,14 @@ namespace Rendario.Tests
 			ui.Answer(new QuestionInfo("e5"));
 			Assert.Equal("HidePrompts, Right, animate e4, animate e5, end q1", ui.Take());
 			Assert.Equal(new int[] { 2, 4, 1 }, ui.Scores());
+
+			// a question nested in <start><onstart> is asked once
+			ui = new Ui("1. e4 {%17<start id='q2' totalscore='2'><onstart><question text='Plan?'>" +
+				"<answer value='e5' right='true'/></question></onstart></start>} e5 *");
+			ui.Start();
+			Assert.Equal("start q2, BoardRedraw, question?", ui.Take());
+			ui.Answer(new QuestionInfo("e5"));
+			Assert.Equal("HidePrompts, Right, animate e4, animate e5, end q2", ui.Take());
 		}
 	}
 }

@@ -314,7 +314,7 @@ namespace Rendario.TrainingApps.Player
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.Load(s);
-			XmlNodeList lstEl = doc.GetElementsByTagName("*");
+			XmlNodeList lstEl = doc.ChildNodes;
 			foreach(XmlNode node in lstEl)
 				tag.Childs.Add( Tag.FromNode(node) );
 
