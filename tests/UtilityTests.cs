@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Rendario.Utility;
@@ -38,6 +39,25 @@ namespace Rendario.Tests
 			Assert.Equal("Privet", lm["HELLO"]);
 			Assert.Equal("ONLY", lm["ONLY"]);
 			Assert.Equal("X", new LocaleManager(null)["X"]);
+		}
+
+		[Fact]
+		public void DottedStringCutsAStringWiderThanTheLimit()
+		{
+			using (Bitmap bmp = new Bitmap(1, 1))
+			using (Graphics g = Graphics.FromImage(bmp))
+			using (Font font = new Font("Tahoma", 8))
+			{
+				Assert.Equal("short", Utils.DottedString("short", g, font, 1000));
+				for (int k = 0; k < 40; k++)
+				{
+					string str = "WW" + new string('i', k);
+					int width = (int)g.MeasureString(str, font).Width;
+					string dotted = Utils.DottedString(str, g, font, width - 1);
+					Assert.EndsWith("...", dotted);
+					Assert.StartsWith(dotted.Substring(0, dotted.Length - 3), str);
+				}
+			}
 		}
 
 		[Fact]

@@ -31,8 +31,8 @@ namespace Rendario.Utility
 			if (str == null) return str;
 			int strWidth = (int) g.MeasureString(str, font).Width;
 			if (strWidth <= maxWidth) return str;
-			int symWidth = strWidth / str.Length;
-			int newLen = maxWidth / symWidth - 2;
+			float symWidth = (float) strWidth / str.Length;
+			int newLen = (int) (maxWidth / symWidth) - 2;
 			if (font.Style == FontStyle.Bold) newLen -= 2;
 			if (newLen > 0) return str.Substring(0, newLen) + "...";
 			return "...";
