@@ -10,12 +10,12 @@ using Xunit;
 namespace Rendario.Tests
 {
 	/// <summary>
-	/// Builds the sample course, 002_Sources/Courses/sample.vol, from sample.toc and sample.pgn
+	/// Builds the sample course, Rendario.TrainingApps.Common/Courses/sample.vol, from sample.toc and sample.pgn
 	/// (WRITE_SAMPLE_COURSE=1 writes it), and plays its exercises.
 	/// </summary>
 	public class SampleCourseTests
 	{
-		public static string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "002_Sources", "Courses");
+		public static string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "Rendario.TrainingApps.Common", "Courses");
 
 		// a game read from PGN, given back as the elements of a chess field
 		class PgnGame : Nota
