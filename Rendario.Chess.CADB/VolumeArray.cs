@@ -187,7 +187,7 @@ namespace Rendario.Chess.CADB
         public MemoryArray CreateMemoryArray()
         {
             if (this.recordSize != 1) throw new Exception("For this call to be valid record size should be equal to 1");
-            MemoryStream ms = ReadToStream((int)this.SizeInBytes);
+            MemoryStream ms = ReadToStream(this.SizeInBytes);
             MemoryArray ma = new MemoryArray(ms);
             ma.SetRecSize(1);
             return ma;
