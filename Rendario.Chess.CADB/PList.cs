@@ -15,8 +15,7 @@ namespace Rendario.Chess.CADB
 
 		public void Push()
 		{
-			PListElement pe = (PListElement)Clone();
-			stack.Push(pe);
+			stack.Push(Clone());
 		}
 
 		public void Pop()

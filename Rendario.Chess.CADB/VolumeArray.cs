@@ -170,8 +170,7 @@ namespace Rendario.Chess.CADB
 
         public override int ReadInt32()
         {
-            MemoryStream ms = ReadBytesToStream(sizeof(Int32));
-            BinaryReader br = new BinaryReader(ms);
+            BinaryReader br = new BinaryReader(ReadBytesToStream(sizeof(Int32)));
             int res = br.ReadInt32();
             br.Close();
             return res;
@@ -179,16 +178,13 @@ namespace Rendario.Chess.CADB
 
         public override string ReadString(int len)
         {
-            MemoryStream ms = ReadBytesToStream(len);
-            MemoryArray ar = new MemoryArray(ms);
-            return ar.ReadString(len);
+            return new MemoryArray(ReadBytesToStream(len)).ReadString(len);
         }
 
         public MemoryArray CreateMemoryArray()
         {
             if (this.recordSize != 1) throw new Exception("For this call to be valid record size should be equal to 1");
-            MemoryStream ms = ReadToStream(this.SizeInBytes);
-            MemoryArray ma = new MemoryArray(ms);
+            MemoryArray ma = new MemoryArray(ReadToStream(this.SizeInBytes));
             ma.SetRecSize(1);
             return ma;
         }
