@@ -115,8 +115,7 @@ namespace Rendario.Utility
 		public void AddUser(string name)
 		{
 			if (users.ContainsKey(name)) return;
-			IUserData uData = CreateEmptyUserDataObject();
-			users.Add(name, uData);
+			users.Add(name, CreateEmptyUserDataObject());
 			SaveUsers();
 		}
 

@@ -19,8 +19,7 @@ namespace Rendario.Utility
 		{
 			get
 			{
-				MenuItem[] mic = GetCustomMenuItems();
-				return mic;
+				return GetCustomMenuItems();
 			}
 		}
 
