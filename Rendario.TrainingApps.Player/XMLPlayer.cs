@@ -277,9 +277,9 @@ namespace Rendario.TrainingApps.Player
 					int    type = gamer.AntGetType(i, j);
 					String docA = gamer.AntGetComment(i, j);
 
-					if (type == 16) 
+					if (type == AntTypes.Tutor) 
 						AddTo(afterTags,  i, docA);
-					else if (type == 17) 
+					else if (type == AntTypes.TutorBefore) 
 						AddTo(beforeTags, i, docA);
 				}
 			}
