@@ -314,8 +314,7 @@ namespace Rendario.TrainingApps.Player
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.Load(s);
-			XmlNodeList lstEl = doc.ChildNodes;
-			foreach(XmlNode node in lstEl)
+			foreach(XmlNode node in doc.ChildNodes)
 				tag.Childs.Add( Tag.FromNode(node) );
 
 			s.Close();
@@ -326,13 +325,11 @@ namespace Rendario.TrainingApps.Player
 		//================================================================
 		private void ClearExecutedFlags() {
 			foreach(DictionaryEntry entry in beforeTags) {
-				Tag tg = (Tag) entry.Value;
-				tg.ClearExecuted();
+				((Tag) entry.Value).ClearExecuted();
 			}
 
 			foreach(DictionaryEntry entry in afterTags) {
-				Tag tg = (Tag) entry.Value;
-				tg.ClearExecuted();
+				((Tag) entry.Value).ClearExecuted();
 			}
 		}
 
@@ -397,8 +394,7 @@ namespace Rendario.TrainingApps.Player
 					data = b;
 				}
 
-				UIEventArgs e = new UIEventArgs(command, data);
-				UICommand( this, e );
+				UICommand( this, new UIEventArgs(command, data) );
 			}
 		}
 
@@ -520,8 +516,7 @@ namespace Rendario.TrainingApps.Player.Tags
 		public Tag(TagTypes type, XmlNode node) : this(type) {
 			if ( node == null )
 				return;
-			XmlNodeList lst = node.ChildNodes;
-			foreach(XmlNode child in lst)
+			foreach(XmlNode child in node.ChildNodes)
 				Childs.Add( FromNode(child) );
 		}
 

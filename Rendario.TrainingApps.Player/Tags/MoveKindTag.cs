@@ -69,7 +69,6 @@ namespace Rendario.TrainingApps.Player.Tags
 		protected override bool RightAnswerActions(XMLPlayer player)
 		{
 			player.curBoardMoveMade = true;
-			Move move = player.Gamer.LnMove();
 			player.lastCounter = player.gamer.Counter;
 			player.gamer.LnGotoAB(player.gamer.LnCur + 1, false);
 			player.OnUICommand(UICommands.Right, null);
@@ -104,8 +103,7 @@ namespace Rendario.TrainingApps.Player.Tags
 
 		protected override bool CheckAnswer(XMLPlayer player, UserInfo info)
 		{
-			MoveInfo mi = (MoveInfo)info;
-			Move userMove = mi.UserMove;
+			Move userMove = ((MoveInfo)info).UserMove;
 
 			if (userMove.OldPos == player.curMove.OldPos && userMove.NewPos == player.curMove.NewPos)
 				if (userMove.FPromotion && userMove.EPiece != player.curMove.EPiece)
