@@ -85,14 +85,14 @@ namespace Rendario.TrainingApps.Player
 		}
 
 		public void TimePassed() {
-			Hashtable tmp = new Hashtable();
+			Hashtable remaining = new Hashtable();
 			foreach(DictionaryEntry entry in table) {
 				DataAndTime daData = ((DataAndTime) entry.Value);
 				daData.moves--;
 				if ( daData.moves > 0 )
-					tmp.Add(entry.Key, daData);
+					remaining.Add(entry.Key, daData);
 			}
-			table = tmp;
+			table = remaining;
 		}
 
 

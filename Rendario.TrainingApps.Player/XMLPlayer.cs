@@ -189,16 +189,16 @@ namespace Rendario.TrainingApps.Player
 		//================================================================
 		public bool StartTask() {
 			int minCounter = int.MaxValue;
-			Object tmp = null;
+			Object firstID = null;
 			
 			foreach(DictionaryEntry entry in startPositions) {
 				int cnt = (int) entry.Value;
 				if ( cnt < minCounter ) {
 					minCounter = cnt;
-					tmp = entry.Key;
+					firstID = entry.Key;
 				}
 			}
-			return StartTask( (String) tmp );
+			return StartTask( (String) firstID );
 		}
 
 		//================================================================
@@ -620,10 +620,10 @@ namespace Rendario.TrainingApps.Player.Tags
 			if ( h.ContainsKey("id") ) 
 				ID = (String) h["id"];
 			if ( h.ContainsKey("tasktype") ) {
-				String tmp = ((String) h["tasktype"]).ToLower();
-				if ( tmp == "practice" ) 
+				String taskType = ((String) h["tasktype"]).ToLower();
+				if ( taskType == "practice" ) 
 					TaskType = TaskTypes.Practice;
-				else if ( tmp == "theory" ) 
+				else if ( taskType == "theory" ) 
 					TaskType = TaskTypes.Theory;
 			}
 			if ( h.ContainsKey("time") ) 
