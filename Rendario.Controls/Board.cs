@@ -349,12 +349,12 @@ namespace Rendario.Controls
 					g.DrawImage(brdBitmap, x, y, brdRect[i], GraphicsUnit.Pixel);
 					if (piece > 0)
 					{
-						bool blinked = !(index == blinkCell && blinkTimer.Enabled) || !(blinkCount % 2 == 1);
+						bool shown = !(index == blinkCell && blinkTimer.Enabled) || !(blinkCount % 2 == 1);
 						if (animatePosition != -1 && index == animateMove.OldPos)
 						{
 							// do nothing
 						}
-						else if (blinked)
+						else if (shown)
 							g.DrawImage(pcsBitmap, new Rectangle(x, y, pcsSize, pcsSize),
 								pcsRect[piece].Left, pcsRect[piece].Top, pcsSize, pcsSize, GraphicsUnit.Pixel, imgAttr);
 					}
@@ -378,8 +378,8 @@ namespace Rendario.Controls
 				height *= ((double)animatePosition / 100d);
 				int x3 = (int)(x1 + width);
 				int y3 = (int)(y1 + height);
-				bool blinked = !(sq == blinkCell && blinkTimer.Enabled) || !(blinkCount % 2 == 1);
-				if (blinked)
+				bool shown = !(sq == blinkCell && blinkTimer.Enabled) || !(blinkCount % 2 == 1);
+				if (shown)
 					g.DrawImage(pcsBitmap, new Rectangle(x3, y3, pcsSize, pcsSize),
 						pcsRect[piece].Left, pcsRect[piece].Top, pcsSize, pcsSize, GraphicsUnit.Pixel, imgAttr);
 			}
