@@ -202,7 +202,7 @@ namespace Rendario.Controls
 				int index = (e.X - (promoRect.Left + indent)) / cellSize;
 				if ((index < 0) || (index > 3)) return;
 				promotionMove.EPiece &= 248;
-				promotionMove.EPiece |= (byte)(2 + index);
+				promotionMove.EPiece |= (byte)(Figures.Knight + index);
 				mode = BoardMode.Board;
 				PerformMove(promotionMove);
 			}

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using Rendario.Chess.Gamer;
 
 namespace Rendario.Controls
 {
@@ -16,7 +17,7 @@ namespace Rendario.Controls
 			g.DrawRectangle(blackPen, promoRect.Left, promoRect.Top, promoRect.Width - 1, promoRect.Height - 1);
 			for (int i = 0; i < 4; i++)
 			{
-				int piece = 2 + i + pos.Player * 16;
+				int piece = Figures.Knight + i + pos.Player * 16;
 				int x = promoRect.Left + indent + i * cellSize;
 				int y = promoRect.Top + indent;
 				g.DrawImage(brdBitmap, x, y, brdRect[i % 2], GraphicsUnit.Pixel);
@@ -42,8 +43,8 @@ namespace Rendario.Controls
 			pcsRect = new Rectangle[23];
 			for (int i = 0; i < 6; i++)
 			{
-				pcsRect[1 + i] = new Rectangle(i * pcsSize, 0, pcsSize, pcsSize);
-				pcsRect[17 + i] = new Rectangle((6 + i) * pcsSize, 0, pcsSize, pcsSize);
+				pcsRect[Figures.WPawn + i] = new Rectangle(i * pcsSize, 0, pcsSize, pcsSize);
+				pcsRect[Figures.BPawn + i] = new Rectangle((6 + i) * pcsSize, 0, pcsSize, pcsSize);
 			}
 		}
 	}
