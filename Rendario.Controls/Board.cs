@@ -176,8 +176,7 @@ namespace Rendario.Controls
 		{
 			if (locked) return;
 			if (mode == BoardMode.Promotion) return;
-			byte cell = PointToByte(e.X, e.Y);
-			SetHoverCell(cell);
+			SetHoverCell(PointToByte(e.X, e.Y));
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
@@ -345,8 +344,7 @@ namespace Rendario.Controls
 					int piece = state[index];
 					int x = col * cellSize + 1;
 					int y = (7 - row) * cellSize + 1;
-					int i = (col + row + 1) % 2;
-					g.DrawImage(brdBitmap, x, y, brdRect[i], GraphicsUnit.Pixel);
+					g.DrawImage(brdBitmap, x, y, brdRect[(col + row + 1) % 2], GraphicsUnit.Pixel);
 					if (piece > 0)
 					{
 						bool shown = !(index == blinkCell && blinkTimer.Enabled) || !(blinkCount % 2 == 1);
@@ -371,7 +369,6 @@ namespace Rendario.Controls
 				pnt = Utils.ByteToColRow(animateMove.NewPos, invert);
 				int x2 = pnt.X * cellSize + 1;
 				int y2 = (7 - pnt.Y) * cellSize + 1;
-				double dist = Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1));
 				double width = x2 - x1;
 				double height = y2 - y1;
 				width *= ((double)animatePosition / 100d);
