@@ -71,8 +71,7 @@ namespace Rendario.Controls
 			Graphics g = e.Graphics;
 
 			// get clipping region
-			Rectangle rectC = new Rectangle(1, 1, ClientRectangle.Width - 2, ClientRectangle.Height - 2);
-			Region region = new Region(rectC);
+			Region region = new Region(new Rectangle(1, 1, ClientRectangle.Width - 2, ClientRectangle.Height - 2));
 
 			// draw buffer
 			if (buffer != null)

@@ -156,8 +156,7 @@ namespace Rendario.Controls
 		/// <param name="g">Graphical context</param>
 		public override void Render(Graphics g)
 		{
-			SolidBrush sb = new SolidBrush(Color.SkyBlue);
-			if (selected) g.FillRegion(sb, region);
+			if (selected) g.FillRegion(new SolidBrush(Color.SkyBlue), region);
 			foreach (StringAndPos fragment in fragments)
 				g.DrawString(fragment.Text, font, brush, fragment.X, fragment.Y);
 		}

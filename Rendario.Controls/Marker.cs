@@ -64,8 +64,7 @@ namespace Rendario.Controls
 				{
 					try 
 					{
-						Marker m=new LineMarker(item);
-						l.Add(m);
+						l.Add(new LineMarker(item));
 					}
 					catch 
 					{
@@ -109,8 +108,7 @@ namespace Rendario.Controls
 							int type=typeSymbols.IndexOf(ch);
 							if (type==-1)
 								throw new Exception("Invalid format");
-							CellMarker m=new CellMarker((CellMarkerType)type, (MarkerColor)clr, Rendario.Chess.Gamer.Utils.ColRowToByte(col, row));
-							l.Add(m);
+							l.Add(new CellMarker((CellMarkerType)type, (MarkerColor)clr, Rendario.Chess.Gamer.Utils.ColRowToByte(col, row)));
 							col++;
 							if (col>8)
 								throw new Exception("Invalid format");
@@ -160,8 +158,7 @@ namespace Rendario.Controls
 					if (clr==-1)
 						clr=0;
 					byte cell=Rendario.Chess.Gamer.Utils.LetterDigitToByte(item[2], item[3]);
-					CellMarker m=new CellMarker(CellMarkerType.Rect, (MarkerColor)clr, cell);
-					l.Add(m);
+					l.Add(new CellMarker(CellMarkerType.Rect, (MarkerColor)clr, cell));
 				}
 			}
 			return (Marker[])l.ToArray(typeof(Marker));

@@ -98,8 +98,7 @@ namespace Rendario.Controls
 						break;
 					}
 				Graphics g = Graphics.FromImage(buffer);
-				Font bold = new Font(Font, FontStyle.Bold);
-				AddElements(g, data, count, new Point(margin, margin), margin, bold);
+				AddElements(g, data, count, new Point(margin, margin), margin, new Font(Font, FontStyle.Bold));
 				g.Dispose();
 			}
 			Elements.SelectedElement = FindMove(selected);
