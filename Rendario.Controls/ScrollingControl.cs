@@ -32,11 +32,11 @@ namespace Rendario.Controls
 		{
 			get
 			{
-				return bounds;
+				return scrollBounds;
 			}
 			set
 			{
-				bounds = value;
+				scrollBounds = value;
 				SetupScrollBars();
 			}
 		}
@@ -102,7 +102,7 @@ namespace Rendario.Controls
 		private bool vScroll;
 		private bool hScroll;
 		private Point scrollPosition;
-		private Size bounds;
+		private Size scrollBounds;
 
 		private const int defaultLargeChange = 20;
 		private const int defaultSmallChange = 5;
@@ -136,14 +136,14 @@ namespace Rendario.Controls
 			bool showH		= false;
 
 			// if vertical scroll is visible
-			if (bounds.Width < Size.Width - vScrollBar.Width)
+			if (scrollBounds.Width < Size.Width - vScrollBar.Width)
 			{
-				if (bounds.Height > Size.Height) showV	= true;
+				if (scrollBounds.Height > Size.Height) showV	= true;
 			}
 			// if vertical scroll may be visible
-			else if (bounds.Width < Size.Width)
+			else if (scrollBounds.Width < Size.Width)
 			{
-				if (bounds.Height > Size.Height)
+				if (scrollBounds.Height > Size.Height)
 				{
 					showV		= true;
 					showH		= true;
@@ -153,7 +153,7 @@ namespace Rendario.Controls
 			else
 			{
 				showH		= true;
-				if (bounds.Height > Size.Height - hScrollBar.Height) showV	= true;
+				if (scrollBounds.Height > Size.Height - hScrollBar.Height) showV	= true;
 			}
 
 			needVertical	= showV;
