@@ -109,20 +109,20 @@ namespace Rendario.Chess.Gamer
 					board[i]=0;
 
 			// Correcting castling rooks' places
-			if ( (piece[Generator.a1RookSquare]==0x07 && place[Generator.a1RookSquare]!=0x00) ||
-				(piece[Generator.h1RookSquare]==0x07 && place[Generator.h1RookSquare]!=0x07) )
+			if ( (piece[Generator.a1RookIndex]==0x07 && place[Generator.a1RookIndex]!=0x00) ||
+				(piece[Generator.h1RookIndex]==0x07 && place[Generator.h1RookIndex]!=0x07) )
 			{
-				byte p=place[Generator.a1RookSquare];
-				place[Generator.a1RookSquare]=place[Generator.h1RookSquare];
-				place[Generator.h1RookSquare]=p;
+				byte p=place[Generator.a1RookIndex];
+				place[Generator.a1RookIndex]=place[Generator.h1RookIndex];
+				place[Generator.h1RookIndex]=p;
 			}
 
-			if ( (piece[Generator.a8RookSquare]==0x17 && place[Generator.a8RookSquare]!=0x70) ||
-				(piece[Generator.h8RookSquare]==0x17 && place[Generator.h8RookSquare]!=0x77) )
+			if ( (piece[Generator.a8RookIndex]==0x17 && place[Generator.a8RookIndex]!=0x70) ||
+				(piece[Generator.h8RookIndex]==0x17 && place[Generator.h8RookIndex]!=0x77) )
 			{
-				byte p=place[Generator.a8RookSquare];
-				place[Generator.a8RookSquare]=place[Generator.h8RookSquare];
-				place[Generator.h8RookSquare]=p;
+				byte p=place[Generator.a8RookIndex];
+				place[Generator.a8RookIndex]=place[Generator.h8RookIndex];
+				place[Generator.h8RookIndex]=p;
 			}
 
 			// Now ToBoard itself

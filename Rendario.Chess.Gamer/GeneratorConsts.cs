@@ -14,14 +14,14 @@ namespace Rendario.Chess.Gamer
 			public int    Step     = 0;
 		}
 		
-		// Square of a1 rook
-		protected const int a1RookSquare = 0x0D;
-		// Square of h1 rook
-		protected const int h1RookSquare = 0x0C;
-		// Square of a8 rook
-		protected const int a8RookSquare = 0x1D;
-		// Square of h8 rook 
-		protected const int h8RookSquare = 0x1C;
+		// Piece index of the a1 rook
+		protected const int a1RookIndex = 0x0D;
+		// Piece index of the h1 rook
+		protected const int h1RookIndex = 0x0C;
+		// Piece index of the a8 rook
+		protected const int a8RookIndex = 0x1D;
+		// Piece index of the h8 rook 
+		protected const int h8RookIndex = 0x1C;
 
 		// Initial player
 		protected const byte initialPlayer = 0;
