@@ -173,8 +173,8 @@ namespace Rendario.Chess.Gamer
 			int i=figure&15;
 			r=figure&16;
 
-			int j=FirstSquare[i]+r;
-			int k=LastSquare[i]+r;
+			int j=FirstIndex[i]+r;
+			int k=LastIndex[i]+r;
 			if (i==3)
 				if (Utils.GetCellColor(cell)==1) k--; else j++;
 
@@ -182,8 +182,8 @@ namespace Rendario.Chess.Gamer
 			{
 				if (n==1)
 				{
-					j=FirstSquare[1]+r;
-					k=LastSquare[1]+r;
+					j=FirstIndex[1]+r;
+					k=LastIndex[1]+r;
 				}
 				for (int v=j;v<=k;v++)
 					if (piece[v]==0)

@@ -31,9 +31,9 @@ namespace Rendario.Chess.Gamer
 		// Piece indexes (black +16): pawns 0-7, knights 8-9, bishops 10 (light squares) and 11 (dark),
 		// castling rooks 12 (h-file) and 13 (a-file), queen 14, king 15
 		// First piece index of a figure (figure & 15) in PlaceFigure
-		protected static int[] FirstSquare = new int[]{1, 0, 8, 10, 12, 14, 15, 12, 0, 1, 1, 1, 1, 1, 1, 1};
+		protected static int[] FirstIndex = new int[]{1, 0, 8, 10, 12, 14, 15, 12, 0, 1, 1, 1, 1, 1, 1, 1};
 		// Last piece index of a figure (figure & 15) in PlaceFigure
-		protected static int[] LastSquare = new int[]{0, 7, 9, 11, 13, 14, 15, 13, 7, 0, 0, 0, 0, 0, 0, 0};
+		protected static int[] LastIndex = new int[]{0, 7, 9, 11, 13, 14, 15, 13, 7, 0, 0, 0, 0, 0, 0, 0};
 		// First direction in FigureDirections of a figure (figure & 15), -1 - no long directions
 		protected static int[] DirectionsL = new int[]{-1, -1, -1, 4, 0, 0, 0, 0, -1, -1, -1, -1, -1, -1, -1, -1};
 		// Last direction
