@@ -559,9 +559,9 @@ namespace Rendario.Chess.Gamer
 			{
 				if (Figures.IsLong[n])
 				{	
-					for (int i2=Gi1[n];i2<=Gi2[n];i2++) 
+					for (int i2=FirstAttackStep[n];i2<=LastAttackStep[n];i2++) 
 					{
-						i=QqCC[i2];
+						i=AttackSteps[i2];
 						j=Sq+i;
 						while (((j & 0x88)==0) && (board[j]!=0x20)) 
 						{
@@ -574,9 +574,9 @@ namespace Rendario.Chess.Gamer
 				}
 				else 
 				{
-					for (int i2=Gi1[n];i2<=Gi2[n];i2++) 
+					for (int i2=FirstAttackStep[n];i2<=LastAttackStep[n];i2++) 
 					{	 
-						if (OpCol==0) j=Sq-QqCC[i2]; else j=Sq+QqCC[i2];
+						if (OpCol==0) j=Sq-AttackSteps[i2]; else j=Sq+AttackSteps[i2];
 						if (((j & 0x88)==0) && (board[j]==pc)) return true;
 					}
 				}

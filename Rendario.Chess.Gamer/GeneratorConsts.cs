@@ -47,11 +47,11 @@ namespace Rendario.Chess.Gamer
 		// Knights directions
 		protected static int[] KnightDirections = new int[]{33, 18, -14, -31, -33, -18, 14, 31};
 		
-		// nG definition. Gi1[i] and Gi2[i] give beginning and end of series 
-		// in IsSqAttacked for the figure i: pawn, knight, bishop, rook, queen, king
-		protected static int[]  Gi1 = new int[]{0, 1, 3, 15, 11, 11, 11};
-		protected static int[]  Gi2 = new int[]{0, 2, 10, 18, 14, 18, 18};
-		protected static int[]  QqCC = new int[]{0, 15, 17, 33, 18, -14, -31, -33, -18, 14, 31, 1, 16, -1, -16, 15, 17, -15, -17}; 
+		// FirstAttackStep[i] and LastAttackStep[i] give beginning and end of series
+		// of AttackSteps in IsSqAttacked for the figure i: pawn, knight, bishop, rook, queen, king
+		protected static int[]  FirstAttackStep = new int[]{0, 1, 3, 15, 11, 11, 11};
+		protected static int[]  LastAttackStep = new int[]{0, 2, 10, 18, 14, 18, 18};
+		protected static int[]  AttackSteps = new int[]{0, 15, 17, 33, 18, -14, -31, -33, -18, 14, 31, 1, 16, -1, -16, 15, 17, -15, -17}; 
 		
 		// Pawn steps, rows of the double step and rows of the promotion for white and black
 		protected static int[]  PawnDir  = new int[]{16, -16};
