@@ -666,10 +666,10 @@ namespace Rendario.Chess.Gamer
 		/// <param name="mv">Move to evaluate</param>
 		public void FormSourceFlags (ref Move mv)
 		{
-			int cell, From, In;
+			int cell, To, In;
 
 			cell = (byte)(mv.OldSq&0x77);
-			From = (byte)(mv.SqPc&0x77);
+			To = (byte)(mv.SqPc&0x77);
 			// Attack Source
 			int pc = board[cell];
 
@@ -685,7 +685,7 @@ namespace Rendario.Chess.Gamer
 				// There's a pawn marked
 				// Search the file for other pawns that can make
 				// the same capture
-				In=From-cell;
+				In=To-cell;
 				if ((In&15)!=0)
 				{//  Diagonal pawn's move
 					
@@ -699,8 +699,8 @@ namespace Rendario.Chess.Gamer
 						if ((sq!=cell) && (board[sq]==pc)) 
 						{
 							// Where we should go?
-							From=sq+In;
-							if (From==enPassant || board[From]!=0) 
+							To=sq+In;
+							if (To==enPassant || board[To]!=0) 
 							{
 								mv.OldSq=(byte)(mv.OldSq|0x80);
 								break;
@@ -723,7 +723,7 @@ namespace Rendario.Chess.Gamer
 		/// <returns></returns>
 		protected int NFlags (Move mv)
 		{
-			int cell,src,In;
+			int cell,step,In;
 			byte To,From,Pc;
 			int  Disambig;
 
@@ -758,9 +758,9 @@ namespace Rendario.Chess.Gamer
 							AttackRec rec = (AttackRec)AttackTab[key];
 							if (rec != null && rec.PieceSet[Pc])
 							{
-								src=rec.Step;
-								In=(byte)(From+src);
-								while ((In!=To) && (board[In] == 0x00)) In+=src;
+								step=rec.Step;
+								In=(byte)(From+step);
+								while ((In!=To) && (board[In] == 0x00)) In+=step;
 								if (In==To)
 									if ((cell&7)==(From&7)) Disambig |= 0x80; 
 										else Disambig |= 8;

@@ -87,12 +87,12 @@ namespace Rendario.Chess.Gamer
 
 				int k = FigureDirections[i];
 				byte cell1 = cell;
-				int start = 0;
+				int distance = 0;
 
 				for (;;)
 				{
 					cell1=(byte)(cell1+k);
-					start++;
+					distance++;
 					// Stop scanning in this direction - too far
 					if ((cell1 & 0x88) != 0) break;
 					b = board[cell1];
@@ -105,7 +105,7 @@ namespace Rendario.Chess.Gamer
 						// The figure has no long directions
 						if (x <0 || y <0) break;
 						// King can attack only from the adjacent square
-						if (n == 0x06 && start > 1) break;
+						if (n == 0x06 && distance > 1) break;
 						// Does the figure move in this direction?
 						for (int i1 = x; i1 <= y; i1++)
 							if (FigureDirections[i1] == k) return true;
@@ -404,33 +404,33 @@ namespace Rendario.Chess.Gamer
 			}
 			
 			// Long castling
-			byte tmpFrom;
-			byte tmpTo;
+			byte between;
+			byte kingTo;
 			if ((piece[13+player*16]&15)==0x07)
 			{
-				tmpFrom = (byte)(1+player*0x70);
-				tmpTo = (byte)(2+player*0x70);
+				between = (byte)(1+player*0x70);
+				kingTo = (byte)(2+player*0x70);
 				byte bm = (byte)(3+player*0x70);
 				// 1. Free squares between king and rook.
 				bool hm = true;
-				hm &= board[tmpFrom] == 0x00 && board[tmpTo] == 0x00 && board[bm] == 0x00;
+				hm &= board[between] == 0x00 && board[kingTo] == 0x00 && board[bm] == 0x00;
 				// 2. No check on the king's and its passed squares
-				hm &= !IsSqAttacked(tmpTo) && !IsSqAttacked(bm) && !IsSqAttacked(cell);
+				hm &= !IsSqAttacked(kingTo) && !IsSqAttacked(bm) && !IsSqAttacked(cell);
 				// 3. Drop a move to the board
 				// If at least 1 rule is violated - do nothing
 				if (hm)
-					AddMove(cell, tmpTo);
+					AddMove(cell, kingTo);
 			}
 			// Short castling
 			if ((piece[12+player*16]&15)==0x07)
 			{
-				tmpFrom = (byte)(5+player*0x70);
-				tmpTo = (byte)(6+player*0x70);
+				between = (byte)(5+player*0x70);
+				kingTo = (byte)(6+player*0x70);
 				bool hm = true;
-				hm &= board[tmpFrom] == 0x00 && board[tmpTo] == 0;
-				hm &= !IsSqAttacked(cell) && !IsSqAttacked(tmpFrom) && !IsSqAttacked(tmpTo);
+				hm &= board[between] == 0x00 && board[kingTo] == 0;
+				hm &= !IsSqAttacked(cell) && !IsSqAttacked(between) && !IsSqAttacked(kingTo);
 				if (hm)
-					AddMove(cell, tmpTo);
+					AddMove(cell, kingTo);
 			}
 		}
 
