@@ -247,7 +247,7 @@ namespace Rendario.Chess.Gamer
 							// otherwise - comment is considered to be host
 
 							string cstr=comment.ToString();							
-							byte before=4;
+							byte type=4;
 							bool host=false;
 							if(cstr.Length>=3) {
 								char b1=cstr[0];
@@ -255,11 +255,11 @@ namespace Rendario.Chess.Gamer
 								char b3=cstr[2];
 								if(b1=='%' && Char.IsDigit(b2) && Char.IsDigit(b3)) {
 									host=true;	// one IF for comment body
-									before=(byte)((b2-48)*10+(b3-48));
+									type=(byte)((b2-48)*10+(b3-48));
 								}
 							}
 
-							LnAddComment(before, host?(cstr.Substring(3)):cstr); 
+							LnAddComment(type, host?(cstr.Substring(3)):cstr); 
 						} else comment.Append(c);
 						continue;
 					} else if(c=='{') { // begin comment						
@@ -309,11 +309,11 @@ namespace Rendario.Chess.Gamer
 							int j=i;
 							for(;Char.IsDigit(str[j]);j++);								
 							int n=Convert.ToInt32(str.Substring(i,j-i)); // num of moves
-							int more_then_one=0; // how much "." signs there were afterwise
-							while(str[j++]=='.') more_then_one++;
+							int dots=0; // how much "." signs there were afterwise
+							while(str[j++]=='.') dots++;
 
-							if(more_then_one==1) MovesOffset=2*(n-1);
-							else if(more_then_one>1) MovesOffset=2*(n-1)+1;
+							if(dots==1) MovesOffset=2*(n-1);
+							else if(dots>1) MovesOffset=2*(n-1)+1;
 							else return ErrorType.Invalid;
 
 							// there is no need to find offset 
@@ -729,10 +729,10 @@ namespace Rendario.Chess.Gamer
 					LoadState(); // restore state after CloseBracket
 					break;
 				case ElementType.Text:
-					byte before=(byte) e.text[0];
+					byte type=(byte) e.text[0];
 					string res=e.text.Substring(1);;
 
-					AntAddComment(MaxCounter,before,res);
+					AntAddComment(MaxCounter,type,res);
 					break;
 				case ElementType.Position:
 					VPutPosition(e);
@@ -830,15 +830,15 @@ namespace Rendario.Chess.Gamer
 					
 				// write this variant
 				int var_brackets=0;
-				int monochrome=0;
+				int moveInVariant=0;
 				for(int i=iv.Low+1;i<iv.High;i++) {
 					Move mv_it=(Move)MS[i];
 					if(mv_it.IsOpen) var_brackets++;
 					else if(mv_it.IsClose) var_brackets--;
 					else if(var_brackets==0) { // main line variant
 
-						sb.Append(AnnotatedMoveString(i,halfmoveNumber+monochrome,monochrome==0));
-						monochrome++;
+						sb.Append(AnnotatedMoveString(i,halfmoveNumber+moveInVariant,moveInVariant==0));
+						moveInVariant++;
 						sb.Append(' ');
 					}
 				}
@@ -911,7 +911,7 @@ namespace Rendario.Chess.Gamer
 
 
 			// write variants
-			Stack var_num=new Stack();
+			Stack vars=new Stack();
 			// find variants and push them onto stack
 			Interval el=new Interval();
 			int k1=counter-1;
@@ -933,33 +933,33 @@ namespace Rendario.Chess.Gamer
 					brackets--;
 					if(brackets==0) {
 						el.Low=k1;
-						var_num.Push(el);
+						vars.Push(el);
 						variant=false;
 					}
 				} else if(lm.IsClose) brackets++;
 			}
 
 			// end1 start end2 => reverse write
-			if(var_num.Count>0) {
+			if(vars.Count>0) {
 				VariantsElementData ed=new
-					VariantsElementData(var_num.Count);
+					VariantsElementData(vars.Count);
 				int val_num=0;
 
-					while(var_num.Count>0)
+					while(vars.Count>0)
 				{
-					Interval iv=(Interval)var_num.Pop();
+					Interval iv=(Interval)vars.Pop();
 					
 					// write this variant
 					int var_brackets=0;
-					int monochrome=0;
+					int moveInVariant=0;
 					ArrayList vals=new ArrayList();
 					for(int j=iv.Low+1;j<iv.High;j++) {
 						Move mv_it=(Move)MS[j];
 						if(mv_it.IsOpen) var_brackets++;
 						else if(mv_it.IsClose) var_brackets--;
 						else if(var_brackets==0) { // main line variant
-							vals.AddRange(MoveElements(level+1,j,halfmoveNumber+monochrome,monochrome==0));
-							monochrome++;
+							vals.AddRange(MoveElements(level+1,j,halfmoveNumber+moveInVariant,moveInVariant==0));
+							moveInVariant++;
 						}
 					}
 					ed.Variants[val_num++]=(ElementData[])vals.ToArray(typeof(ElementData));
