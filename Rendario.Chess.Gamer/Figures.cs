@@ -63,20 +63,20 @@ namespace Rendario.Chess.Gamer {
             Codes.Add('K', WKing   );
                                  
             Symbols = new Hashtable();
-            Symbols.Add((byte)Pawn,   'P');
-            Symbols.Add((byte)Knight, 'N');
-            Symbols.Add((byte)Bishop, 'B');
-            Symbols.Add((byte)Rook,   'R');
-            Symbols.Add((byte)Queen,  'Q');
-            Symbols.Add((byte)King,   'K');
-            Symbols.Add((byte)UncastlingRook,   'R');
-            Symbols.Add((byte)BPawn,   'P');
-            Symbols.Add((byte)BKnight, 'N');
-            Symbols.Add((byte)BBishop, 'B');
-            Symbols.Add((byte)BRook,   'R');
-            Symbols.Add((byte)BQueen,  'Q');
-            Symbols.Add((byte)BKing,   'K');
-            Symbols.Add((byte)BUncastlingRook,   'R');
+            Symbols.Add(Pawn,   'P');
+            Symbols.Add(Knight, 'N');
+            Symbols.Add(Bishop, 'B');
+            Symbols.Add(Rook,   'R');
+            Symbols.Add(Queen,  'Q');
+            Symbols.Add(King,   'K');
+            Symbols.Add(UncastlingRook,   'R');
+            Symbols.Add(BPawn,   'P');
+            Symbols.Add(BKnight, 'N');
+            Symbols.Add(BBishop, 'B');
+            Symbols.Add(BRook,   'R');
+            Symbols.Add(BQueen,  'Q');
+            Symbols.Add(BKing,   'K');
+            Symbols.Add(BUncastlingRook,   'R');
         }
 	}
 }

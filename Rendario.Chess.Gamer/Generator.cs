@@ -399,7 +399,7 @@ namespace Rendario.Chess.Gamer
 			mv.EPiece=Pc;
 
 			// This is a figure's color, we'll use it in pawns
-			CastD=(int)(pieceFrom&16);
+			CastD=pieceFrom&16;
 
 			// The destination square is no empty
 			if (board[ToSq]!=0x00)
@@ -423,7 +423,7 @@ namespace Rendario.Chess.Gamer
 						// killable pawn using (1)
 						int i=(FromSq&0x70)|(ToSq&7);
 						// Find out the killable pawn
-						In = (byte)board[i+8];
+						In = board[i+8];
 						// Kill it
 						board[i]=0;
 						// And mark in as killed

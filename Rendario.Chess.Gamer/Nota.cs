@@ -523,7 +523,7 @@ namespace Rendario.Chess.Gamer
 
 									// все проверено теперь в бой!
 									if(to==g.EnPassant || 
-										(victim!=0 && (int)(victim >> 4)!= g.Player)) {
+										(victim!=0 && (victim >> 4)!= g.Player)) {
 											if(result!=ErrorType.Ok) {
 												result=ErrorType.Ok;
 												mv=g.FormMove(1,(byte)start_row,(byte)to);
@@ -707,7 +707,7 @@ namespace Rendario.Chess.Gamer
 		public void GameAddElement(Element e) {
 			switch(e.type) {
 				case ElementType.Move:
-					MS.Add(MakeDMove((byte)e.Piece, e.From, e.To));
+					MS.Add(MakeDMove(e.Piece, e.From, e.To));
 					Ant.Add(null);
 					MaxCounter++;
 					player=(byte)(1-player);

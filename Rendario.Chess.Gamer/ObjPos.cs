@@ -591,7 +591,7 @@ namespace Rendario.Chess.Gamer
 			get {
 				System.Text.StringBuilder ret = new System.Text.StringBuilder();
 				foreach (Move mv in MS) {
-					switch ((ushort)mv.SqPc) {
+					switch (mv.SqPc) {
 						case GeneratorConsts.OpenBracket:
 							ret.Append('(');
 							break;
