@@ -9,8 +9,7 @@ namespace Rendario.Chess.Gamer {
 		public	byte figure, target;
 
 		public RMove(string str) {
-			byte f = (byte)((byte)Figures.Codes[str[0]] & 0xF);
-			figure = f;
+			figure = (byte)((byte)Figures.Codes[str[0]] & 0xF);
 			target = 0;
 			from   = Utils.LetterDigitToByte(str[1], str[2]);
 			to     = Utils.LetterDigitToByte(str[3], str[4]);
@@ -28,7 +27,6 @@ namespace Rendario.Chess.Gamer {
 		/// </summary>
 		public string Text {
 			get {
-				string	ret;
 				char symbol = (char)Figures.Symbols[figure];
 
 				char	lFrom = (char)('a'+from%16);
@@ -38,8 +36,7 @@ namespace Rendario.Chess.Gamer {
 
 				string fmt="{0}{1}{2}{3}{4}";
 				object[] arr = new object[] {symbol, lFrom, dFrom, lTo, dTo};
-				ret = String.Format(fmt, arr);
-				return ret;
+				return String.Format(fmt, arr);
 			}
 		}
 	}

@@ -216,8 +216,7 @@ namespace Rendario.Chess.Gamer
 			// сначала понять есть ли FEN тэг
 			bool fen=false;
 			if(tags.ContainsKey("FEN")) {
-				string fen_str=(string)tags["FEN"];
-				LoadFEN(fen_str);
+				LoadFEN((string)tags["FEN"]);
 				MovesOffset=player;
 				fen=true;
 			}
@@ -588,10 +587,9 @@ namespace Rendario.Chess.Gamer
 			}
 
 
-			int restlen=rest.Length;
 
 			// оставшийся хвост
-			switch(restlen) {
+			switch(rest.Length) {
 				case 0:
 					break;
 				case 1: 
