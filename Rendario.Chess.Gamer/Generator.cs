@@ -233,7 +233,7 @@ namespace Rendario.Chess.Gamer
 		{
 			int oldEP=enPassant;
 			enPassant=0x00;
-			if ((mv.SqPc&0x80)!=0) return;
+			if ((mv.SqPc&Masks.Null)!=0) return;
 
 			byte figureType,sOldSq,sNewSq;
 			// This is a needed piece, no matter where it is
@@ -409,7 +409,7 @@ namespace Rendario.Chess.Gamer
 				piece[In]=0x00;
 				place[In]=0x88;
 				// Denote the capture
-				mv.EPiece|=0x40;
+				mv.EPiece|=Masks.Capture;
 			}
 			else
 				// Is a pawn involved?
@@ -455,7 +455,7 @@ namespace Rendario.Chess.Gamer
 					// And the board
 					board[ToSq]=pieceFrom;
 					// denote the promotion
-					mv.SqPc|=0x08;
+					mv.SqPc|=Masks.Promote;
 					return mv;
 				}
 			}
@@ -606,11 +606,11 @@ namespace Rendario.Chess.Gamer
 
 			// A pawn reaching the last row is promoted
 			if ((board[from]&7)==0x01)
-				if ((to>>4)==0 || (to>>4)==7) mv.SqPc|=0x08;
+				if ((to>>4)==0 || (to>>4)==7) mv.SqPc|=Masks.Promote;
 
 			// Capture, also a diagonal pawn's move
 			if (board[to]!=0x00 || ((pc&7)==0x01 && ((from-to)&1)==1))
-				mv.EPiece|=0x40;
+				mv.EPiece|=Masks.Capture;
 
 			return mv;
 		}
@@ -673,9 +673,9 @@ namespace Rendario.Chess.Gamer
 			// Attack Source
 			int pc = board[cell];
 
-			if ((mv.SqPc&0x80)!=0) 
+			if ((mv.SqPc&Masks.Null)!=0) 
 			{
-				mv.EPiece=(byte)(mv.EPiece|0x80);
+				mv.EPiece=(byte)(mv.EPiece|Masks.Valid);
 				return;
 			}
 
@@ -712,7 +712,7 @@ namespace Rendario.Chess.Gamer
 				}
 			}
 
-			mv.EPiece=(byte)(mv.EPiece|0x80);
+			mv.EPiece=(byte)(mv.EPiece|Masks.Valid);
 		}
 
 		/// <summary>
@@ -762,8 +762,8 @@ namespace Rendario.Chess.Gamer
 								In=(byte)(From+step);
 								while ((In!=To) && (board[In] == 0x00)) In+=step;
 								if (In==To)
-									if ((cell&7)==(From&7)) Disambig |= 0x80; 
-										else Disambig |= 8;
+									if ((cell&7)==(From&7)) Disambig |= Masks.Digit; 
+										else Disambig |= Masks.Letter;
 							} // rec!=null
 						} // From != cell
 					} // board[From] == Pc

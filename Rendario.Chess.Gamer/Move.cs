@@ -51,7 +51,7 @@ namespace Rendario.Chess.Gamer
 		/// Gets the moving figure, a pawn for a promotion
 		/// </summary>
 		public byte FPiece { get {
-				if ((SqPc & 8) != 0)
+				if ((SqPc & Masks.Promote) != 0)
 					return (byte) 1;
 				else
 					return (byte) (EPiece & 0x07);
@@ -60,7 +60,7 @@ namespace Rendario.Chess.Gamer
 		/// <summary>
 		/// Gets whether a piece was captured
 		/// </summary>
-		public bool FCaptured { get { return ((EPiece & 0x40) != 0); } }
+		public bool FCaptured { get { return ((EPiece & Masks.Capture) != 0); } }
 
 		/// <summary>
 		/// Gets the castling information
@@ -81,7 +81,7 @@ namespace Rendario.Chess.Gamer
 		/// <summary>
 		/// Gets the promotion information
 		/// </summary>
-		public bool FPromotion { get { return ((SqPc & 8) != 0); } }
+		public bool FPromotion { get { return ((SqPc & Masks.Promote) != 0); } }
 
 		/// <summary>
 		/// Gets the en passant information for the 0x88 coordinate
@@ -95,27 +95,27 @@ namespace Rendario.Chess.Gamer
 		/// <summary>
 		/// Gets the mate information
 		/// </summary>
-		public bool FMate { get { return (((EPiece & 0x30) >> 4) == 3); } }
+		public bool FMate { get { return (((EPiece & Masks.Mate) >> 4) == 3); } }
 
 		/// <summary>
 		/// Gets the check information
 		/// </summary>
-		public bool FCheck { get { return (((EPiece & 0x30) >> 4) == 2); } }
+		public bool FCheck { get { return (((EPiece & Masks.Mate) >> 4) == 2); } }
 
 		/// <summary>
 		/// Gets the stalemate information
 		/// </summary>
-		public bool FStaleMate { get { return (((EPiece & 0x30) >> 4) == 1); } }
+		public bool FStaleMate { get { return (((EPiece & Masks.Mate) >> 4) == 1); } }
 
 		/// <summary>
 		/// Gets whether the digit of the old square is added to the short notation
 		/// </summary>
-		public bool FShortAddDigit { get { return ((OldSq & 0x80) != 0); } }
+		public bool FShortAddDigit { get { return ((OldSq & Masks.Digit) != 0); } }
 
 		/// <summary>
 		/// Gets whether the letter of the old square is added to the short notation
 		/// </summary>
-		public bool FShortAddLetter { get { return ((OldSq & 0x08) != 0); } }
+		public bool FShortAddLetter { get { return ((OldSq & Masks.Letter) != 0); } }
 
 		/// <summary>
 		/// Gets the old square coordinates
@@ -137,17 +137,17 @@ namespace Rendario.Chess.Gamer
 		/// <summary>
 		/// Gets the null move
 		/// </summary>
-		public bool IsNull { get { return ((SqPc & 0x80) != 0); } }
+		public bool IsNull { get { return ((SqPc & Masks.Null) != 0); } }
 		
 		/// <summary>
 		/// Gets the opening move
 		/// </summary>
-		public bool IsOpen { get { return (SqPc == 0xE000); } }
+		public bool IsOpen { get { return (SqPc == Masks.Open); } }
 
 		/// <summary>
 		/// Gets the closing move
 		/// </summary>
-		public bool IsClose { get { return (SqPc == 0xF000); } }
+		public bool IsClose { get { return (SqPc == Masks.Close); } }
 		
 		/// <summary>
 		/// Returns a move in short notation

@@ -32,8 +32,8 @@ namespace Rendario.Chess.Gamer
 		private static Regex tagRegEx=new Regex(tagRegExStr);
 
 		// SqPc values of the variant brackets
-		private const ushort OpenBracketSqPc=57344;
-		private const ushort CloseBracketSqPc=61440;
+		private const ushort OpenBracketSqPc=OpenBracket;
+		private const ushort CloseBracketSqPc=CloseBracket;
 
 		private string resultStr;
 

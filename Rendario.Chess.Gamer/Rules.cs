@@ -451,7 +451,7 @@ namespace Rendario.Chess.Gamer
 				// Otherwise, if there's no move at all,
 				// add the mate flag
 				else
-					mv.EPiece |= 0x30;
+					mv.EPiece |= Masks.Mate;
 			else
 				// If there no moves for the current player, what
 				// can he do? Yep, we have the Stalemate
@@ -501,7 +501,7 @@ namespace Rendario.Chess.Gamer
 				// Otherwise, if there's no move at all,
 				// add the mate flag
 				else
-					mv.EPiece|=0x30;
+					mv.EPiece|=Masks.Mate;
 			else
 				// If there no moves for the current player, what
 				// can he do? Yep, we have the Stalemate
