@@ -100,7 +100,7 @@ namespace Rendario.Chess.Gamer {
 			int c = AntGetCommentCount(Count);
             for (int i = 0; i < c; i++) {
                 byte t = AntGetType(Count, i);
-                if ((t == 14) || (t == 15)) return AntGetComment(Count, i);
+                if ((t == AntTypes.Markers) || (t == AntTypes.MarkersBefore)) return AntGetComment(Count, i);
             }
             return null;
 		}

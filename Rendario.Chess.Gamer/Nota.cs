@@ -246,7 +246,7 @@ namespace Rendario.Chess.Gamer
 							// otherwise - comment is considered to be host
 
 							string cstr=comment.ToString();							
-							byte type=4;
+							byte type=AntTypes.Long;
 							bool host=false;
 							if(cstr.Length>=3) {
 								char b1=cstr[0];
