@@ -422,7 +422,7 @@ namespace Rendario.Chess.Gamer
 
 			if(pmove[0]=='0') { // castling
 				int startEdge; // в какой ветке рокировать: 0 или 112
-				if(g.Player==CellColor.White) startEdge=0; else startEdge=8*14;
+				if(g.Player==PlayerColor.White) startEdge=0; else startEdge=8*14;
 				
 
 				int cnt=0;
