@@ -102,7 +102,7 @@ namespace Rendario.Chess.Gamer
 			for (int i=0;i<128;i++)
 				if ((i&0x88)==0)
 				{
-					if (board[i]!=0x20)
+					if (board[i]!=Figures.Obstacle)
 						board[i]=0;
 				}
 				else
@@ -202,7 +202,7 @@ namespace Rendario.Chess.Gamer
 			byte mf=board[pos],
 				player1;
 
-			if (mf==0x00 || mf==0x20) 
+			if (mf==0x00 || mf==Figures.Obstacle) 
 				return false;
       
 			if ((mf&16)==0)
@@ -217,7 +217,7 @@ namespace Rendario.Chess.Gamer
 
 		public bool HasFigure (byte pos)
 		{
-			return ((board[pos]!=0x00) && (board[pos]!=0x20));
+			return ((board[pos]!=0x00) && (board[pos]!=Figures.Obstacle));
 		}
   
 		public void TurnColor () 
@@ -563,7 +563,7 @@ namespace Rendario.Chess.Gamer
 					{
 						i=AttackSteps[i2];
 						j=Sq+i;
-						while (((j & 0x88)==0) && (board[j]!=0x20)) 
+						while (((j & 0x88)==0) && (board[j]!=Figures.Obstacle)) 
 						{
 							if (board[j]==pc) return true;
 							if (board[j]!=0x00)
@@ -780,7 +780,7 @@ namespace Rendario.Chess.Gamer
 		/// <returns></returns>
 		protected bool IsEnemyFigure (byte cell)
 		{ 
-			if ((board[cell]==0x00) || (board[cell]==0x20)) 
+			if ((board[cell]==0x00) || (board[cell]==Figures.Obstacle)) 
 				return(false);
 			else
 			{

@@ -67,7 +67,7 @@ namespace Rendario.Chess.Gamer
 				// Don't attack the Edge
 				if ((cell1 & 0x88) != 0) continue;
 				b = board[cell1];
-				if (b == 0x20) continue;
+				if (b == Figures.Obstacle) continue;
 				if (b == EnemyFigure(0x01)) return true;
 			}
 
@@ -77,7 +77,7 @@ namespace Rendario.Chess.Gamer
 				byte cell1 = (byte)(cell+KnightDirections[i]);
 				if ((cell1 & 0x88) != 0) continue;
 				b = board[cell1];
-				if (b == 0x20) continue;
+				if (b == Figures.Obstacle) continue;
 				if (b == EnemyFigure(0x02)) return true;
 			}
 			
@@ -97,7 +97,7 @@ namespace Rendario.Chess.Gamer
 					if ((cell1 & 0x88) != 0) break;
 					b = board[cell1];
 					// <(none)> - skip
-					if (b==0x20) break;
+					if (b==Figures.Obstacle) break;
 					if (IsEnemyFigure(cell1))
 					{
 						byte n = (byte)(b & 15);
@@ -128,7 +128,7 @@ namespace Rendario.Chess.Gamer
 			// Reset the movelist
 			moveCells = new ArrayList();
 			// No moves for the edge or the empty cell
-			if ((cell & 0x88) != 0 || board[cell] == 0x20) return;
+			if ((cell & 0x88) != 0 || board[cell] == Figures.Obstacle) return;
 			byte b=board[cell];
 			if (b==0x00) return; 
 
@@ -304,7 +304,7 @@ namespace Rendario.Chess.Gamer
 				// Never ever attack the edge
 				if ((p & 0x88) != 0) continue;
 				b = board[p];
-				if (b == 0x20) continue;
+				if (b == Figures.Obstacle) continue;
 				// Will appear only with the enemy figure
 				// Or with the en'passant square
 				if (IsEnemyFigure(p) || (enPassant != 0 && p == enPassant)) 
@@ -327,7 +327,7 @@ namespace Rendario.Chess.Gamer
 				if ((p & 0x88) != 0) continue;
 				byte b = board[p];
 				// No moves on the border line
-				if (b == 0x20) continue;
+				if (b == Figures.Obstacle) continue;
 				if (IsEnemyFigure(p) || b == 0x0) AddMove(cell, p);
 			}
 		}
@@ -360,7 +360,7 @@ namespace Rendario.Chess.Gamer
 					if ((cell1&0x88)!=0) break;
 					// Edge!
 					byte piece=board[cell1];
-					if (piece==0x20) break;
+					if (piece==Figures.Obstacle) break;
 					// Any figure
 					//  Empty square - go on
 					if (piece==0x00) AddMove(cell,cell1);
@@ -397,7 +397,7 @@ namespace Rendario.Chess.Gamer
 				if ((cell1 & 0x88) != 0) continue;
 				// Edge!
 				byte fig=board[cell1];
-				if (fig==0x20) continue;
+				if (fig==Figures.Obstacle) continue;
 				// Any figure
 				//  Empty square - go on
 				if (IsEnemyFigure(cell1) || fig == 0) AddMove(cell, cell1);
