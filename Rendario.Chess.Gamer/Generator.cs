@@ -109,16 +109,16 @@ namespace Rendario.Chess.Gamer
 					board[i]=0;
 
 			// Correcting castling rooks' places
-			if ( (piece[Generator.a1RookIndex]==0x07 && place[Generator.a1RookIndex]!=0x00) ||
-				(piece[Generator.h1RookIndex]==0x07 && place[Generator.h1RookIndex]!=0x07) )
+			if ( (piece[Generator.a1RookIndex]==Figures.WUncastlingRook && place[Generator.a1RookIndex]!=0x00) ||
+				(piece[Generator.h1RookIndex]==Figures.WUncastlingRook && place[Generator.h1RookIndex]!=0x07) )
 			{
 				byte p=place[Generator.a1RookIndex];
 				place[Generator.a1RookIndex]=place[Generator.h1RookIndex];
 				place[Generator.h1RookIndex]=p;
 			}
 
-			if ( (piece[Generator.a8RookIndex]==0x17 && place[Generator.a8RookIndex]!=0x70) ||
-				(piece[Generator.h8RookIndex]==0x17 && place[Generator.h8RookIndex]!=0x77) )
+			if ( (piece[Generator.a8RookIndex]==Figures.BUncastlingRook && place[Generator.a8RookIndex]!=0x70) ||
+				(piece[Generator.h8RookIndex]==Figures.BUncastlingRook && place[Generator.h8RookIndex]!=0x77) )
 			{
 				byte p=place[Generator.a8RookIndex];
 				place[Generator.a8RookIndex]=place[Generator.h8RookIndex];
@@ -143,17 +143,17 @@ namespace Rendario.Chess.Gamer
 				// Converting castling rooks and flagged pawns to plain figures
 					switch (bf)
 					{
-						case 0x07:
-							bf=0x04;
+						case Figures.WUncastlingRook:
+							bf=Figures.WRook;
 							break;
-						case 0x17:  
-							bf=0x14;
+						case Figures.BUncastlingRook:  
+							bf=Figures.BRook;
 							break;
 						case 0x08:
-							bf=0x01;
+							bf=Figures.WPawn;
 							break;
 						case 0x18:  
-							bf=0x11;
+							bf=Figures.BPawn;
 							break;
 					}
 					board[Sq]=bf;
@@ -272,7 +272,7 @@ namespace Rendario.Chess.Gamer
 			}
 			else
 			// No enemy is here. But, maybe, this is a capture en'passant?
-			if (figureType==0x01)
+			if (figureType==Figures.Pawn)
 			{  
 				// That's en'passant!
 				if (sNewSq==oldEP)
@@ -297,7 +297,7 @@ namespace Rendario.Chess.Gamer
 				return;								
 			}			
 			// Pawn promotion
-				if ((movPiece&7)==0x01)
+				if ((movPiece&7)==Figures.Pawn)
 				{
 					movPiece=(byte)(figureType | Color);
 					piece[sh]=movPiece;
@@ -309,12 +309,12 @@ namespace Rendario.Chess.Gamer
 			switch (figureType)
 			{
 					// Rook move: the rook loses its castling ability
-				case 0x04:
-					piece[sh]=(byte)(0x04 | Color);
+				case Figures.Rook:
+					piece[sh]=(byte)(Figures.Rook | Color);
 					break;
 					// King move
-				case 0x06:
-					byte fg=(byte)(0x04 | Color);
+				case Figures.King:
+					byte fg=(byte)(Figures.Rook | Color);
 					byte bw=(byte)(sOldSq & 0x70);
 					// Check on castling
 					if (Math.Abs(sOldSq-sNewSq)==2)
@@ -413,7 +413,7 @@ namespace Rendario.Chess.Gamer
 			}
 			else
 				// Is a pawn involved?
-				if (Pc==0x01)
+				if (Pc==Figures.Pawn)
 				{
 					// Perhaps, this is en'passant?
 					// Then, in enPassant should be a target En'passant Square
@@ -444,10 +444,10 @@ namespace Rendario.Chess.Gamer
 			place[Sh]=ToSq;
 
 			// Run for pawns
-			if (Pc!=0x01)
+			if (Pc!=Figures.Pawn)
 			{	
 				// If this is a pawn white or black - replace it by a higher figure
-				if ((pieceFrom&7)==0x01)
+				if ((pieceFrom&7)==Figures.Pawn)
 				{  
 					// Update the piece array
 					pieceFrom=(byte)(Pc+CastD);
@@ -465,13 +465,13 @@ namespace Rendario.Chess.Gamer
 			switch (Pc)
 			{
 				// Rook move: the rook loses its castling ability
-				case 0x04:
-					piece[Sh]=(byte)(0x04+CastD);
+				case Figures.Rook:
+					piece[Sh]=(byte)(Figures.Rook+CastD);
 					break;
 				// King move and castling
-				case 0x06:
+				case Figures.King:
 					// Plain rook of the king's color
-					CastD=0x04|CastD;
+					CastD=Figures.Rook|CastD;
 					In=ToSq&0x70;
 					if (Math.Abs(FromSq-ToSq)==2)
 					{
@@ -605,11 +605,11 @@ namespace Rendario.Chess.Gamer
 			mv.EPiece=pc;
 
 			// A pawn reaching the last row is promoted
-			if ((board[from]&7)==0x01)
+			if ((board[from]&7)==Figures.Pawn)
 				if ((to>>4)==0 || (to>>4)==7) mv.SqPc|=Masks.Promote;
 
 			// Capture, also a diagonal pawn's move
-			if (board[to]!=0x00 || ((pc&7)==0x01 && ((from-to)&1)==1))
+			if (board[to]!=0x00 || ((pc&7)==Figures.Pawn && ((from-to)&1)==1))
 				mv.EPiece|=Masks.Capture;
 
 			return mv;
@@ -625,7 +625,7 @@ namespace Rendario.Chess.Gamer
 		{
 			byte fig=piece[board[from+8]];
 			// Castling rooks move as plain rooks
-			if (fig==0x07 || fig==0x17) fig-=3;
+			if (fig==Figures.WUncastlingRook || fig==Figures.BUncastlingRook) fig-=3;
 			return FormMove((byte)(fig&7), from, to);
 		}
 
@@ -893,27 +893,27 @@ namespace Rendario.Chess.Gamer
 				switch (castString[k])
 				{
 					case 'K':
-						if (place[12]==0x07) piece[12]=0x07;
+						if (place[12]==0x07) piece[12]=Figures.WUncastlingRook;
 						else 
-							if (place[13]==0x07) piece[12]=0x07;
+							if (place[13]==0x07) piece[12]=Figures.WUncastlingRook;
 							else break;
 						break;
 					case 'Q':
-						if (place[12]==0x00) piece[13]=0x07;
+						if (place[12]==0x00) piece[13]=Figures.WUncastlingRook;
 						else 
-							if (place[13]==0x00) piece[13]=0x07;
+							if (place[13]==0x00) piece[13]=Figures.WUncastlingRook;
 							else break;
 						break;
 					case 'k':
-						if (place[28]==0x77) piece[28]=0x17;
+						if (place[28]==0x77) piece[28]=Figures.BUncastlingRook;
 						else 
-							if (place[29]==0x77) piece[28]=0x17;
+							if (place[29]==0x77) piece[28]=Figures.BUncastlingRook;
 							else break;
 						break;
 					case 'q':
-						if (place[28]==0x70) piece[29]=0x17;
+						if (place[28]==0x70) piece[29]=Figures.BUncastlingRook;
 						else 
-							if (place[29]==0x70) piece[29]=0x17;
+							if (place[29]==0x70) piece[29]=Figures.BUncastlingRook;
 						break;
 				}
 			}
@@ -982,10 +982,10 @@ namespace Rendario.Chess.Gamer
 					}
 			}
 			// Restore the castling abilities
-			if ((castlings&1)!=0) piece[12]=0x07;
-			if ((castlings&2)!=0) piece[13]=0x07;
-			if ((castlings&4)!=0) piece[28]=0x17;
-			if ((castlings&8)!=0) piece[29]=0x17;
+			if ((castlings&1)!=0) piece[12]=Figures.WUncastlingRook;
+			if ((castlings&2)!=0) piece[13]=Figures.WUncastlingRook;
+			if ((castlings&4)!=0) piece[28]=Figures.BUncastlingRook;
+			if ((castlings&8)!=0) piece[29]=Figures.BUncastlingRook;
 
 			ToBoard();
 		}

@@ -68,7 +68,7 @@ namespace Rendario.Chess.Gamer
 				if ((cell1 & 0x88) != 0) continue;
 				b = board[cell1];
 				if (b == Figures.Obstacle) continue;
-				if (b == EnemyFigure(0x01)) return true;
+				if (b == EnemyFigure(Figures.Pawn)) return true;
 			}
 
 			// Check the knights
@@ -78,7 +78,7 @@ namespace Rendario.Chess.Gamer
 				if ((cell1 & 0x88) != 0) continue;
 				b = board[cell1];
 				if (b == Figures.Obstacle) continue;
-				if (b == EnemyFigure(0x02)) return true;
+				if (b == EnemyFigure(Figures.Knight)) return true;
 			}
 			
 			// Check the straight lined figures
@@ -105,7 +105,7 @@ namespace Rendario.Chess.Gamer
 						// The figure has no long directions
 						if (x <0 || y <0) break;
 						// King can attack only from the adjacent square
-						if (n == 0x06 && distance > 1) break;
+						if (n == Figures.King && distance > 1) break;
 						// Does the figure move in this direction?
 						for (int i1 = x; i1 <= y; i1++)
 							if (FigureDirections[i1] == k) return true;
@@ -141,15 +141,15 @@ namespace Rendario.Chess.Gamer
 				// But we should call the corresponding methods
 				switch (piece)
 				{
-					case 1:
+					case Figures.Pawn:
 						// Generate pawn moves
 						GenPawnMoves(cell);
 						break;
-					case 2:
+					case Figures.Knight:
 						// Generate knights moves
 						GenKnightMoves(cell);
 						break;
-					case 6:
+					case Figures.King:
 						// Generate king moves
 						GenKingMoves(cell);
 						break;
@@ -189,7 +189,7 @@ namespace Rendario.Chess.Gamer
 			byte fig=board[from];
 			// The en'passant capture takes the pawn beside
 			targetCell=to;
-			if ((fig&15)==0x01 && enPassant!=0 && to==enPassant)
+			if ((fig&15)==Figures.Pawn && enPassant!=0 && to==enPassant)
 				targetCell=(byte)((from&0x70)|(to&7));
 			targetIndex=board[targetCell+8];
 			lastMove=new RMove(from,to,fig,board[targetCell]);
@@ -209,19 +209,19 @@ namespace Rendario.Chess.Gamer
 			uncastling1=-1;
 			uncastling2=-1;
 			int r=fig&16;
-			if ((fig&15)==0x06)
+			if ((fig&15)==Figures.King)
 			{
-				if ((piece[12+r]&15)==0x07) {uncastling1=12+r; piece[12+r]=(byte)(0x04|r);}
-				if ((piece[13+r]&15)==0x07) {uncastling2=13+r; piece[13+r]=(byte)(0x04|r);}
+				if ((piece[12+r]&15)==Figures.UncastlingRook) {uncastling1=12+r; piece[12+r]=(byte)(Figures.Rook|r);}
+				if ((piece[13+r]&15)==Figures.UncastlingRook) {uncastling2=13+r; piece[13+r]=(byte)(Figures.Rook|r);}
 			}
-			else if ((piece[index]&15)==0x07)
+			else if ((piece[index]&15)==Figures.UncastlingRook)
 			{
 				uncastling1=index;
-				piece[index]=(byte)(0x04|r);
+				piece[index]=(byte)(Figures.Rook|r);
 			}
 
 			// Castling moves the rook too
-			bReturnRook=(fig&15)==0x06 && (from-to==2 || to-from==2);
+			bReturnRook=(fig&15)==Figures.King && (from-to==2 || to-from==2);
 			if (bReturnRook)
 			{
 				int rf=(to&0x70)|(to>from ? 7 : 0), rt=(from+to)>>1;
@@ -249,8 +249,8 @@ namespace Rendario.Chess.Gamer
 				board[rt]=0;
 				board[rt+8]=0;
 			}
-			if (uncastling1>=0) piece[uncastling1]=(byte)(piece[uncastling1]|0x07);
-			if (uncastling2>=0) piece[uncastling2]=(byte)(piece[uncastling2]|0x07);
+			if (uncastling1>=0) piece[uncastling1]=(byte)(piece[uncastling1]|Figures.UncastlingRook);
+			if (uncastling2>=0) piece[uncastling2]=(byte)(piece[uncastling2]|Figures.UncastlingRook);
 
 			board[from]=lastMove.figure;
 			board[from+8]=index;
@@ -406,7 +406,7 @@ namespace Rendario.Chess.Gamer
 			// Long castling
 			byte between;
 			byte kingTo;
-			if ((piece[13+player*16]&15)==0x07)
+			if ((piece[13+player*16]&15)==Figures.UncastlingRook)
 			{
 				between = (byte)(1+player*0x70);
 				kingTo = (byte)(2+player*0x70);
@@ -422,7 +422,7 @@ namespace Rendario.Chess.Gamer
 					AddMove(cell, kingTo);
 			}
 			// Short castling
-			if ((piece[12+player*16]&15)==0x07)
+			if ((piece[12+player*16]&15)==Figures.UncastlingRook)
 			{
 				between = (byte)(5+player*0x70);
 				kingTo = (byte)(6+player*0x70);
@@ -519,7 +519,7 @@ namespace Rendario.Chess.Gamer
 			
 			byte kingCell = place[15 + 16 * player];
 			byte kingPiece = piece[15 + 16 * player];
-			if ((kingPiece&7)!=0x06) 
+			if ((kingPiece&7)!=Figures.King) 
 				return(false);
 
 			return( IsSqAttacked(kingCell) );
@@ -535,7 +535,7 @@ namespace Rendario.Chess.Gamer
 		{
 			int i = 15+16*player;
 
-			if ((piece[i]&7) != 0x06) return false;
+			if ((piece[i]&7) != Figures.King) return false;
 
 			return( IsSqAttacked(place[i], (byte)(1-pl), 5 ));
 		}
