@@ -52,7 +52,7 @@ namespace Rendario.Chess.Gamer
 		/// </summary>
 		public byte FPiece { get {
 				if ((SqPc & Masks.Promote) != 0)
-					return (byte) 1;
+					return Figures.Pawn;
 				else
 					return (byte) (EPiece & 0x07);
 			}}
@@ -67,7 +67,7 @@ namespace Rendario.Chess.Gamer
 		/// </summary>
 		public short FCastling { get { 
 			int dif = 0;
-			if ((EPiece & 0x07) == 6)
+			if ((EPiece & 0x07) == Figures.King)
 				dif = (SqPc & 0x77) - (OldSq & 0x77);
 
 			if (dif == 2)
@@ -90,7 +90,7 @@ namespace Rendario.Chess.Gamer
 			if (sq == 0)
 				return false;
 			else
-				return (Piece == 1) && (NewPos == sq); }
+				return (Piece == Figures.Pawn) && (NewPos == sq); }
 
 		/// <summary>
 		/// Gets the mate information
@@ -164,7 +164,7 @@ namespace Rendario.Chess.Gamer
 						tmp.Append("0-0");
 					else if (FCastling == -1)
 						tmp.Append("0-0-0");
-					else if (p == 1) {
+					else if (p == Figures.Pawn) {
 						if (!FCaptured) {
 							tmp.Append(ToLet);
 							tmp.Append(ToDig);
@@ -234,32 +234,32 @@ namespace Rendario.Chess.Gamer
 			byte piece = 0;
 			switch (delfiPiece)
 			{
-				case 18: piece = 6; break;
-				case 83: piece = 1; break;
-				case 20: piece = 2; break;
-				case 21: piece = 3; break;
-				case 22: piece = 4; break;
-				case 23: piece = 5; break;
-				case 10: piece = 22; break;
-				case 43: piece = 17; break;
-				case 12: piece = 18; break;
-				case 13: piece = 19; break;
-				case 14: piece = 20; break;
-				case 15: piece = 21; break;
-				case 11: piece = 0; break;
-				case 16: piece = 0; break;
-				case 17: piece = 0; break;
-				case 19: piece = 0; break;
+				case 18: piece = Figures.WKing; break;
+				case 83: piece = Figures.WPawn; break;
+				case 20: piece = Figures.WKnight; break;
+				case 21: piece = Figures.WBishop; break;
+				case 22: piece = Figures.WRook; break;
+				case 23: piece = Figures.WQueen; break;
+				case 10: piece = Figures.BKing; break;
+				case 43: piece = Figures.BPawn; break;
+				case 12: piece = Figures.BKnight; break;
+				case 13: piece = Figures.BBishop; break;
+				case 14: piece = Figures.BRook; break;
+				case 15: piece = Figures.BQueen; break;
+				case 11: piece = Figures.Empty; break;
+				case 16: piece = Figures.Empty; break;
+				case 17: piece = Figures.Empty; break;
+				case 19: piece = Figures.Empty; break;
 			}
 			if ((mv & 0x070000) != 0)
 			{
 				sqpc |= 8;
 				switch ((mv >> 16) & 0x07)
 				{
-					case 4: piece = 2; break;
-					case 5: piece = 3; break;
-					case 6: piece = 4; break;
-					case 7: piece = 5; break;
+					case 4: piece = Figures.Knight; break;
+					case 5: piece = Figures.Bishop; break;
+					case 6: piece = Figures.Rook; break;
+					case 7: piece = Figures.Queen; break;
 				}
 			}
 			return new Move(sqpc, oldsq, piece );
@@ -272,10 +272,10 @@ namespace Rendario.Chess.Gamer
 			if (FPromotion)
 				switch (Piece)
 				{
-					case 2: prom = 0x040000; break;
-					case 3: prom = 0x050000; break;
-					case 4: prom = 0x060000; break;
-					case 5: prom = 0x070000; break;
+					case Figures.Knight: prom = 0x040000; break;
+					case Figures.Bishop: prom = 0x050000; break;
+					case Figures.Rook: prom = 0x060000; break;
+					case Figures.Queen: prom = 0x070000; break;
 				}
 			return ((OldRank << 3) + OldFile << 6) + (NewRank << 3) + NewFile + prom;
 		}

@@ -448,17 +448,17 @@ namespace Rendario.Chess.Gamer
 					} else return ErrorType.Invalid;
 				} else return ErrorType.Invalid;
 
-				if((g.Piece[rookIndex] & 7)==7 && // запрещено рокировать через ладью!
+				if((g.Piece[rookIndex] & 7)==Figures.UncastlingRook && // запрещено рокировать через ладью!
 					g.Board[kingTrgSq]==0 && g.Board[rookEndSq]==0) { // все на своих местах
 					
 					// рокировка запрещена если: король под матом, либо король проходит через
 					// битое поле, либо конечное положение короля под матом
-					if(g.IsSqAttacked(finish,(byte)other,5)  ||
-						g.IsSqAttacked(rookEndSq,(byte)other,6) ||
-						g.IsSqAttacked(kingTrgSq,(byte)other,6))
+					if(g.IsSqAttacked(finish,(byte)other,Figures.Queen)  ||
+						g.IsSqAttacked(rookEndSq,(byte)other,Figures.King) ||
+						g.IsSqAttacked(kingTrgSq,(byte)other,Figures.King))
 							return ErrorType.Invalid;
 
-					mv=g.FormMove(6,(byte)finish,(byte)kingTrgSq); // king
+					mv=g.FormMove(Figures.King,(byte)finish,(byte)kingTrgSq); // king
 					return ErrorType.Ok;
 				} else return ErrorType.Invalid;
 			}
@@ -467,7 +467,7 @@ namespace Rendario.Chess.Gamer
 			char c_0=pmove[0];
 			char c_1=pmove[1];
 			if(c_0>='a' && c_0<='h') { // pawn move
-				figure=1; // pawn
+				figure=Figures.Pawn; // pawn
 	
 				if(c_1>='1' && c_1<='8') {
 					to=Utils.LetterDigitToByte(c_0,c_1);
@@ -476,18 +476,18 @@ namespace Rendario.Chess.Gamer
 					if(g.Board[to]==0) {
 						int pm=to-GeneratorConsts.PawnDir[g.Player];
 
-						if(g.Board[pm]==(1 | myColor)) from=pm;
+						if(g.Board[pm]==(Figures.Pawn | myColor)) from=pm;
 						else if(g.Board[pm]==0) {
 							pm-=GeneratorConsts.PawnDir[g.Player];
 							if(GeneratorConsts.Step2Squares[g.Player]==(pm & 112) &&
-								g.Board[pm]==(1 | myColor)) from=pm;
+								g.Board[pm]==(Figures.Pawn | myColor)) from=pm;
 						}
 
 						// исходное поле найдено
 						if((from & 136)==0) {
 							if((to & 112) !=GeneratorConsts.PPSquares[g.Player]) {
 								if(pmove.Length==2) {
-									mv=g.FormMove(1,(byte)from,(byte)to);
+									mv=g.FormMove(Figures.Pawn,(byte)from,(byte)to);
 									return ErrorType.Ok;
 								}
 							} else {
@@ -504,7 +504,7 @@ namespace Rendario.Chess.Gamer
 						}
 					}
 				} else if(c_1>='a' && c_1<='h') { // взятие
-					byte mycolpawn=(byte)(1 | myColor);
+					byte mycolpawn=(byte)(Figures.Pawn | myColor);
 
 					// на 1 или -1
 					int difv=Char.ToUpper(c_1)-Char.ToUpper(c_0);
@@ -525,7 +525,7 @@ namespace Rendario.Chess.Gamer
 										(victim!=0 && (victim >> 4)!= g.Player)) {
 											if(result!=ErrorType.Ok) {
 												result=ErrorType.Ok;
-												mv=g.FormMove(1,(byte)start_row,(byte)to);
+												mv=g.FormMove(Figures.Pawn,(byte)start_row,(byte)to);
 											}
 											else return ErrorType.Wait;
 									}
@@ -554,7 +554,7 @@ namespace Rendario.Chess.Gamer
 											mv=g.FormMove((byte)fig,(byte)from,(byte)to);
 											return ErrorType.Ok;
 										} else {
-											mv=g.FormMove(1,(byte)from, (byte)to);
+											mv=g.FormMove(Figures.Pawn,(byte)from, (byte)to);
 											result=ErrorType.Ok;
 										}
 									}
@@ -642,7 +642,7 @@ namespace Rendario.Chess.Gamer
 
 						if(j==to) {
 							if(result==ErrorType.Ok) {
-								if(mv.Piece!=1) return ErrorType.Wait;
+								if(mv.Piece!=Figures.Pawn) return ErrorType.Wait;
 								if(c_0=='B') { // B-bishop B-pawn, Ph5 xg6
 									mv=g.FormMove((byte)figure,(byte)from, (byte)to);
 								}

@@ -537,7 +537,7 @@ namespace Rendario.Chess.Gamer
 
 			if ((piece[i]&7) != Figures.King) return false;
 
-			return( IsSqAttacked(place[i], (byte)(1-pl), 5 ));
+			return( IsSqAttacked(place[i], (byte)(1-pl), Figures.Queen ));
 		}
 		#endregion
 	}
