@@ -16,16 +16,16 @@ namespace Rendario.Chess.Gamer {
 		public	const byte	Rook	= 4;
 		public	const byte	Queen	= 5;
 		public	const byte	King	= 6;
-		public	const byte	UncastlingRook = 7;//rook withot castling right
+		public	const byte	CastlingRook = 7;//rook with castling right
 		
-//must be paired to Pawn, Knight, Bishop, Rook, UncastlingRook, Queen, King
+//must be paired to Pawn, Knight, Bishop, Rook, CastlingRook, Queen, King
 		public	const byte	WPawn	= 1;
 		public	const byte	WKnight	= 2;
 		public	const byte	WBishop	= 3;
 		public	const byte	WRook	= 4;
 		public	const byte	WQueen	= 5;
 		public	const byte	WKing	= 6;
-		public	const byte	WUncastlingRook = 7;
+		public	const byte	WCastlingRook = 7;
 		
 		public	const byte	BPawn	= 17;
 		public	const byte	BKnight	= 18;
@@ -33,7 +33,7 @@ namespace Rendario.Chess.Gamer {
 		public	const byte	BRook	= 20;
 		public	const byte	BQueen	= 21;
 		public	const byte	BKing	= 22;
-		public	const byte	BUncastlingRook = 23;
+		public	const byte	BCastlingRook = 23;
 		public	const byte	Obstacle= 32;
 
           
@@ -45,7 +45,7 @@ namespace Rendario.Chess.Gamer {
                                     true ,  //rook
                                     true ,  //queen
                                     false,  //king
-                                    true    //uncastling rook                                                                       
+                                    true    //castling rook                                                                       
                                  };
 
             Codes = new Hashtable();
@@ -69,14 +69,14 @@ namespace Rendario.Chess.Gamer {
             Symbols.Add(Rook,   'R');
             Symbols.Add(Queen,  'Q');
             Symbols.Add(King,   'K');
-            Symbols.Add(UncastlingRook,   'R');
+            Symbols.Add(CastlingRook,   'R');
             Symbols.Add(BPawn,   'P');
             Symbols.Add(BKnight, 'N');
             Symbols.Add(BBishop, 'B');
             Symbols.Add(BRook,   'R');
             Symbols.Add(BQueen,  'Q');
             Symbols.Add(BKing,   'K');
-            Symbols.Add(BUncastlingRook,   'R');
+            Symbols.Add(BCastlingRook,   'R');
         }
 	}
 }

@@ -109,16 +109,16 @@ namespace Rendario.Chess.Gamer
 					board[i]=0;
 
 			// Correcting castling rooks' places
-			if ( (piece[Generator.a1RookIndex]==Figures.WUncastlingRook && place[Generator.a1RookIndex]!=0x00) ||
-				(piece[Generator.h1RookIndex]==Figures.WUncastlingRook && place[Generator.h1RookIndex]!=0x07) )
+			if ( (piece[Generator.a1RookIndex]==Figures.WCastlingRook && place[Generator.a1RookIndex]!=0x00) ||
+				(piece[Generator.h1RookIndex]==Figures.WCastlingRook && place[Generator.h1RookIndex]!=0x07) )
 			{
 				byte p=place[Generator.a1RookIndex];
 				place[Generator.a1RookIndex]=place[Generator.h1RookIndex];
 				place[Generator.h1RookIndex]=p;
 			}
 
-			if ( (piece[Generator.a8RookIndex]==Figures.BUncastlingRook && place[Generator.a8RookIndex]!=0x70) ||
-				(piece[Generator.h8RookIndex]==Figures.BUncastlingRook && place[Generator.h8RookIndex]!=0x77) )
+			if ( (piece[Generator.a8RookIndex]==Figures.BCastlingRook && place[Generator.a8RookIndex]!=0x70) ||
+				(piece[Generator.h8RookIndex]==Figures.BCastlingRook && place[Generator.h8RookIndex]!=0x77) )
 			{
 				byte p=place[Generator.a8RookIndex];
 				place[Generator.a8RookIndex]=place[Generator.h8RookIndex];
@@ -143,10 +143,10 @@ namespace Rendario.Chess.Gamer
 				// Converting castling rooks and flagged pawns to plain figures
 					switch (bf)
 					{
-						case Figures.WUncastlingRook:
+						case Figures.WCastlingRook:
 							bf=Figures.WRook;
 							break;
-						case Figures.BUncastlingRook:  
+						case Figures.BCastlingRook:  
 							bf=Figures.BRook;
 							break;
 						case 0x08:
@@ -625,7 +625,7 @@ namespace Rendario.Chess.Gamer
 		{
 			byte fig=piece[board[from+8]];
 			// Castling rooks move as plain rooks
-			if (fig==Figures.WUncastlingRook || fig==Figures.BUncastlingRook) fig-=3;
+			if (fig==Figures.WCastlingRook || fig==Figures.BCastlingRook) fig-=3;
 			return FormMove((byte)(fig&7), from, to);
 		}
 
@@ -893,27 +893,27 @@ namespace Rendario.Chess.Gamer
 				switch (castString[k])
 				{
 					case 'K':
-						if (place[12]==0x07) piece[12]=Figures.WUncastlingRook;
+						if (place[12]==0x07) piece[12]=Figures.WCastlingRook;
 						else 
-							if (place[13]==0x07) piece[12]=Figures.WUncastlingRook;
+							if (place[13]==0x07) piece[12]=Figures.WCastlingRook;
 							else break;
 						break;
 					case 'Q':
-						if (place[12]==0x00) piece[13]=Figures.WUncastlingRook;
+						if (place[12]==0x00) piece[13]=Figures.WCastlingRook;
 						else 
-							if (place[13]==0x00) piece[13]=Figures.WUncastlingRook;
+							if (place[13]==0x00) piece[13]=Figures.WCastlingRook;
 							else break;
 						break;
 					case 'k':
-						if (place[28]==0x77) piece[28]=Figures.BUncastlingRook;
+						if (place[28]==0x77) piece[28]=Figures.BCastlingRook;
 						else 
-							if (place[29]==0x77) piece[28]=Figures.BUncastlingRook;
+							if (place[29]==0x77) piece[28]=Figures.BCastlingRook;
 							else break;
 						break;
 					case 'q':
-						if (place[28]==0x70) piece[29]=Figures.BUncastlingRook;
+						if (place[28]==0x70) piece[29]=Figures.BCastlingRook;
 						else 
-							if (place[29]==0x70) piece[29]=Figures.BUncastlingRook;
+							if (place[29]==0x70) piece[29]=Figures.BCastlingRook;
 						break;
 				}
 			}
@@ -982,10 +982,10 @@ namespace Rendario.Chess.Gamer
 					}
 			}
 			// Restore the castling abilities
-			if ((castlings&1)!=0) piece[12]=Figures.WUncastlingRook;
-			if ((castlings&2)!=0) piece[13]=Figures.WUncastlingRook;
-			if ((castlings&4)!=0) piece[28]=Figures.BUncastlingRook;
-			if ((castlings&8)!=0) piece[29]=Figures.BUncastlingRook;
+			if ((castlings&1)!=0) piece[12]=Figures.WCastlingRook;
+			if ((castlings&2)!=0) piece[13]=Figures.WCastlingRook;
+			if ((castlings&4)!=0) piece[28]=Figures.BCastlingRook;
+			if ((castlings&8)!=0) piece[29]=Figures.BCastlingRook;
 
 			ToBoard();
 		}

@@ -448,7 +448,7 @@ namespace Rendario.Chess.Gamer
 					} else return ErrorType.Invalid;
 				} else return ErrorType.Invalid;
 
-				if((g.Piece[rookIndex] & 7)==Figures.UncastlingRook && // запрещено рокировать через ладью!
+				if((g.Piece[rookIndex] & 7)==Figures.CastlingRook && // запрещено рокировать через ладью!
 					g.Board[kingTrgSq]==0 && g.Board[rookEndSq]==0) { // все на своих местах
 					
 					// рокировка запрещена если: король под матом, либо король проходит через

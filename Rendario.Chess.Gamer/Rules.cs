@@ -211,10 +211,10 @@ namespace Rendario.Chess.Gamer
 			int r=fig&16;
 			if ((fig&15)==Figures.King)
 			{
-				if ((piece[12+r]&15)==Figures.UncastlingRook) {uncastling1=12+r; piece[12+r]=(byte)(Figures.Rook|r);}
-				if ((piece[13+r]&15)==Figures.UncastlingRook) {uncastling2=13+r; piece[13+r]=(byte)(Figures.Rook|r);}
+				if ((piece[12+r]&15)==Figures.CastlingRook) {uncastling1=12+r; piece[12+r]=(byte)(Figures.Rook|r);}
+				if ((piece[13+r]&15)==Figures.CastlingRook) {uncastling2=13+r; piece[13+r]=(byte)(Figures.Rook|r);}
 			}
-			else if ((piece[index]&15)==Figures.UncastlingRook)
+			else if ((piece[index]&15)==Figures.CastlingRook)
 			{
 				uncastling1=index;
 				piece[index]=(byte)(Figures.Rook|r);
@@ -249,8 +249,8 @@ namespace Rendario.Chess.Gamer
 				board[rt]=0;
 				board[rt+8]=0;
 			}
-			if (uncastling1>=0) piece[uncastling1]=(byte)(piece[uncastling1]|Figures.UncastlingRook);
-			if (uncastling2>=0) piece[uncastling2]=(byte)(piece[uncastling2]|Figures.UncastlingRook);
+			if (uncastling1>=0) piece[uncastling1]=(byte)(piece[uncastling1]|Figures.CastlingRook);
+			if (uncastling2>=0) piece[uncastling2]=(byte)(piece[uncastling2]|Figures.CastlingRook);
 
 			board[from]=lastMove.figure;
 			board[from+8]=index;
@@ -406,7 +406,7 @@ namespace Rendario.Chess.Gamer
 			// Long castling
 			byte between;
 			byte kingTo;
-			if ((piece[13+player*16]&15)==Figures.UncastlingRook)
+			if ((piece[13+player*16]&15)==Figures.CastlingRook)
 			{
 				between = (byte)(1+player*0x70);
 				kingTo = (byte)(2+player*0x70);
@@ -422,7 +422,7 @@ namespace Rendario.Chess.Gamer
 					AddMove(cell, kingTo);
 			}
 			// Short castling
-			if ((piece[12+player*16]&15)==Figures.UncastlingRook)
+			if ((piece[12+player*16]&15)==Figures.CastlingRook)
 			{
 				between = (byte)(5+player*0x70);
 				kingTo = (byte)(6+player*0x70);
