@@ -206,9 +206,9 @@ namespace Rendario.Chess.Gamer
 				return false;
       
 			if ((mf&16)==0)
-				player1=0;
+				player1=PlayerColor.White;
 			else
-				player1=1;
+				player1=PlayerColor.Black;
 			if (player==player1) 
 				return true;
 
@@ -576,7 +576,7 @@ namespace Rendario.Chess.Gamer
 				{
 					for (int i2=FirstAttackStep[n];i2<=LastAttackStep[n];i2++) 
 					{	 
-						if (OpCol==0) j=Sq-AttackSteps[i2]; else j=Sq+AttackSteps[i2];
+						if (OpCol==PlayerColor.White) j=Sq-AttackSteps[i2]; else j=Sq+AttackSteps[i2];
 						if (((j & 0x88)==0) && (board[j]==pc)) return true;
 					}
 				}
@@ -690,7 +690,7 @@ namespace Rendario.Chess.Gamer
 				{//  Diagonal pawn's move
 					
 					int sq=16;
-					if (player==1) sq+=80; 
+					if (player==PlayerColor.Black) sq+=80; 
 					sq +=cell&7;
 					// Scan for the same pawn
 					for (int I=1;I<=6;I++)
@@ -707,7 +707,7 @@ namespace Rendario.Chess.Gamer
 							}
 						}
 						// Next row
-						if (player==0) sq+=16; else sq-=16;
+						if (player==PlayerColor.White) sq+=16; else sq-=16;
 					}
 				}
 			}
@@ -737,7 +737,7 @@ namespace Rendario.Chess.Gamer
 			// Here we'll count the pieces
 			Disambig=0;
 			int i=0,n=15;
-			if (player==1) {i+=16; n+=16;}
+			if (player==PlayerColor.Black) {i+=16; n+=16;}
 			// Run on all pieces in this PieceSet 
 			for (int i1=i;i1<=n;i1++) 
 				if (piece[i1] != 0x00) 
@@ -784,7 +784,7 @@ namespace Rendario.Chess.Gamer
 				return(false);
 			else
 			{
-				if (player==0)
+				if (player==PlayerColor.White)
 					return( (board[cell] & 16) == 16);
 				else
 					return( (board[cell] & 16)==0 );
@@ -800,7 +800,7 @@ namespace Rendario.Chess.Gamer
 		/// <returns></returns>
 		protected byte EnemyFigure (byte figure)
 		{
-			if (player==0) 
+			if (player==PlayerColor.White) 
 				return((byte)(figure+16)); 
 			else 
 				return(figure);
@@ -877,9 +877,9 @@ namespace Rendario.Chess.Gamer
 			}                                                                 
 		
 			i+=2; // Points to the player
-			if (str[i]=='w') player=(byte)0;
+			if (str[i]=='w') player=PlayerColor.White;
 
-			else player=(byte)1;
+			else player=PlayerColor.Black;
 
 			i+=2;
 

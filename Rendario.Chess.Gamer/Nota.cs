@@ -625,7 +625,7 @@ namespace Rendario.Chess.Gamer
 			byte pc=(byte)(figure | myColor);
 			int start=0;
 			int end=16;
-			if(g.Player==1) { start+=16; end+=16; }
+			if(g.Player==PlayerColor.Black) { start+=16; end+=16; }
 			
 			for(int i=start;i<end;i++)
 			{
@@ -753,7 +753,7 @@ namespace Rendario.Chess.Gamer
 			enPassant=e.EnPassantField;
 
 			MovesOffset=e.MoveNum;
-			if(MovesOffset % 2 == 1) player=1; else player= 0;
+			if(MovesOffset % 2 == 1) player=PlayerColor.Black; else player= PlayerColor.White;
 
 			CopyToStartArrays();
 		}

@@ -57,7 +57,7 @@ namespace Rendario.Chess.Gamer
 		{
 			if (cell == 0x88) return false;
 
-			int p = player == 0 ? 1 : -1;
+			int p = player == PlayerColor.White ? 1 : -1;
 			byte b;
 
 			// Check the pawns
@@ -277,7 +277,7 @@ namespace Rendario.Chess.Gamer
 			byte p,pp;
 			int p1,p2;
 			// this is for check destination
-			if (player == 0)
+			if (player == PlayerColor.White)
 			{
 				p1 = 1; p2 = 1;
 			}
@@ -470,7 +470,7 @@ namespace Rendario.Chess.Gamer
 		public bool IsAnyMove (byte color)
 		{
 			int j=0, n=16;
-			if (color == 1) {j = 16; n += 16;}
+			if (color == PlayerColor.Black) {j = 16; n += 16;}
 			for (int i=j;i<n;i++)
 			{
 				if (piece[i]!=0)
