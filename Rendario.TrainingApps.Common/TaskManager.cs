@@ -165,11 +165,11 @@ namespace Rendario.TrainingApps.Common
 		{
 			if (node == null)
 				return -1;
-			TreeNode nodeAsTheory = FindFirstNotNullTag(node);
-			if (nodeAsTheory == null) return -1;
-			if (nodeAsTheory.Tag == null)
+			TreeNode themeNode = FindFirstNotNullTag(node);
+			if (themeNode == null) return -1;
+			if (themeNode.Tag == null)
 				return -1;
-			ThemeTag tag = (ThemeTag) nodeAsTheory.Tag;
+			ThemeTag tag = (ThemeTag) themeNode.Tag;
 			if (tag.TotalExercises == 0) return -1;
 			return tag.FirstExercise;
 		}
@@ -177,11 +177,11 @@ namespace Rendario.TrainingApps.Common
 		{
 			if (node == null)
 				return -1;
-			TreeNode nodeAsExercises = FindFirstNotNullTag(node);
-			if (nodeAsExercises == null) return -1;
-			if (nodeAsExercises.Tag == null)
+			TreeNode themeNode = FindFirstNotNullTag(node);
+			if (themeNode == null) return -1;
+			if (themeNode.Tag == null)
 				return -1;
-			ThemeTag tag = (ThemeTag) nodeAsExercises.Tag;
+			ThemeTag tag = (ThemeTag) themeNode.Tag;
 			if (tag.TotalExamples == 0) return -1;
 			return tag.FirstExample;
 		}
