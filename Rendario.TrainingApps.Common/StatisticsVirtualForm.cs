@@ -271,9 +271,9 @@ namespace Rendario.TrainingApps.Common
 		private void InitButtons()
 		{
 			ResourceManager rm = new ResourceManager(Manager.Host.GetType());
-			ImageList buttonsEmpty = new ImageList();
-			buttonsEmpty.Images.Add((Image)rm.GetObject("resource10"));
-			buttonsEmpty.ImageSize = new Size(29, 16);
+			ImageList imageList = new ImageList();
+			imageList.Images.Add((Image)rm.GetObject("resource10"));
+			imageList.ImageSize = new Size(29, 16);
 
 			menuButton = new Button();
 			menuButton.Location = new Point(2, Manager.Host.Bottom - 47 - 2);
@@ -285,7 +285,7 @@ namespace Rendario.TrainingApps.Common
 			backButton = new ImageButton();
 			backButton.Location = new Point(57, Manager.Host.Bottom - 47 - 2);
 			backButton.Size = new Size(38, 22);
-			backButton.Image = buttonsEmpty.Images[0];
+			backButton.Image = imageList.Images[0];
 			backButton.Click += new EventHandler(backButton_Click);
 			AddControl(backButton);
 		}
@@ -451,10 +451,10 @@ namespace Rendario.TrainingApps.Common
 				ExerciseStatus es = us.Statistics[courseIndex][exerciseIndex];
 				if(es.Score >= 0)
 				{
-					int ts = (int)(100.0 * es.Score / es.Total);
+					int successPercent = (int)(100.0 * es.Score / es.Total);
 
 					scoreLabel.Text = string.Format("{0} {2} {1}", es.Score, es.Total, from);
-					exerciseSuccessLabel.Text = string.Format("{0}%", ts);
+					exerciseSuccessLabel.Text = string.Format("{0}%", successPercent);
 					penaltyLabel.Text = es.Penalty.ToString();
 					timeLabel.Text = Utils.SecondsToString((int)es.Time);
 				}
