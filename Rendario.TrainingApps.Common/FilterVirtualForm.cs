@@ -96,16 +96,16 @@ namespace Rendario.TrainingApps.Common
 
 		protected override MenuItem[] GetCustomMenuItems()
 		{
-			ArrayList aL = new ArrayList();
+			ArrayList items = new ArrayList();
 			miOk = new MenuItem();
 			miBack = new MenuItem();
 			miOk.Click += new EventHandler(okButton_Click);
 			miBack.Click += new EventHandler(backButton_Click);
 			miOk.Text = Manager.LocaleManager["OK"];
 			miBack.Text = Manager.LocaleManager["BACK"];	
-			aL.Add(miOk);
-			aL.Add(miBack);
-			return (MenuItem[]) aL.ToArray(typeof(MenuItem));
+			items.Add(miOk);
+			items.Add(miBack);
+			return (MenuItem[]) items.ToArray(typeof(MenuItem));
 		}
 
 		protected override void OnLanguageChanged()
