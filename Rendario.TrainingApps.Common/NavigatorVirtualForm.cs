@@ -378,14 +378,14 @@ namespace Rendario.TrainingApps.Common
 		private void RebuildToolbar()
 		{
 			int bw = cancelButton.Width;
-			int cW = 2;
-			int ssW = 4;
+			int buttonSpace = 2;
+			int groupSpace = 4;
 			int left = 57;
 
 			if (cancelVisible) 
 			{
 				cancelButton.Left = left;
-				left += bw + ssW;
+				left += bw + groupSpace;
 			}
 
 			if (practiceVisible || theoryVisible || testVisible)
@@ -393,25 +393,25 @@ namespace Rendario.TrainingApps.Common
 				if (practiceVisible)
 				{
 					practiceButton.Left = left;
-					left += bw + cW;
+					left += bw + buttonSpace;
 				}
 				if (theoryVisible) 
 				{
 					theoryButton.Left = left;
-					left += bw + cW;
+					left += bw + buttonSpace;
 				}
 				if (testVisible)
 				{
 					testButton.Left = left;
-					left += bw + cW;
+					left += bw + buttonSpace;
 				}
 
-				left -= cW; // to eliminate last unnecessary cW
-				left += ssW;
+				left -= buttonSpace; // to eliminate last unnecessary buttonSpace
+				left += groupSpace;
 			}
 
 			statsButton.Left = left;
-			left += bw + cW;
+			left += bw + buttonSpace;
 
 			filterButton.Left = left;
 
