@@ -129,32 +129,32 @@ namespace Rendario.TrainingApps.Common
 
 			cancelButton.Location = new Point(57, Manager.Host.Bottom - 47 - 2);
 			cancelButton.Size = new Size(25, 22);
-			cancelButton.Image = imageList.Images[0] as Image;
+			cancelButton.Image = imageList.Images[0];
 			cancelButton.Click += new EventHandler(cancelButton_Click);
 	
 			practiceButton.Location = new Point(86, Manager.Host.Bottom - 47 - 2);
 			practiceButton.Size = new Size(25, 22);
-			practiceButton.Image = imageList.Images[1] as Image;
+			practiceButton.Image = imageList.Images[1];
 			practiceButton.Click += new EventHandler(practiceButton_Click);
 
 			theoryButton.Location = new Point(113, Manager.Host.Bottom - 47 - 2);
 			theoryButton.Size = new Size(25, 22);
-			theoryButton.Image = imageList.Images[2] as Image;
+			theoryButton.Image = imageList.Images[2];
 			theoryButton.Click += new EventHandler(theoryButton_Click);
 
 			testButton.Location = new Point(140, Manager.Host.Bottom - 47 - 2);
 			testButton.Size = new Size(25, 22);
-			testButton.Image = imageList.Images[3] as Image;
+			testButton.Image = imageList.Images[3];
 			testButton.Click += new EventHandler(testButton_Click);
 			
 			statsButton.Location = new Point(169, Manager.Host.Bottom - 47 - 2);
 			statsButton.Size = new Size(25, 22);
-			statsButton.Image = imageList.Images[4] as Image;
+			statsButton.Image = imageList.Images[4];
 			statsButton.Click += new EventHandler(statsButton_Click);
 			
 			filterButton.Location = new Point(196, Manager.Host.Bottom - 47 - 2);
 			filterButton.Size = new Size(25, 22);
-			filterButton.Image = imageList.Images[5] as Image;
+			filterButton.Image = imageList.Images[5];
 			filterButton.Click += new EventHandler(filterButton_Click);
 
 			AddControl(menuButton);

@@ -100,7 +100,7 @@ namespace Rendario.TrainingApps.Common
 			backButton = new ImageButton();
 			backButton.Location = new Point(57, Manager.Host.Bottom - 47 - 2);
 			backButton.Size = new Size(38, 22);
-			backButton.Image = imageList.Images[0] as Image;
+			backButton.Image = imageList.Images[0];
 			backButton.Click += new EventHandler(backButton_Click);
 			AddControl(backButton);
 		}
