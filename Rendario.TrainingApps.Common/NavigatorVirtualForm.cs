@@ -256,9 +256,7 @@ namespace Rendario.TrainingApps.Common
 				trees[i].Visible = false;
 
 				TreeNode root = contentManager.GetCourse(i).Root;
-				TreeNodeCollection nodes = root.Nodes;
-
-				foreach(TreeNode node in nodes) 
+				foreach(TreeNode node in root.Nodes) 
 				{
 					node.ImageIndex = 1;
 					node.SelectedImageIndex = 1;
@@ -358,8 +356,7 @@ namespace Rendario.TrainingApps.Common
 			{
 				if (form.DialogResult == DialogResult.OK)
 				{
-					TestVirtualForm tForm = form as TestVirtualForm;
-					taskManager.StartTest(activeTree, tForm.TestInfo);
+					taskManager.StartTest(activeTree, (form as TestVirtualForm).TestInfo);
 					DialogResult = DialogResult.OK;
 					CancelVisible = true;
 					Close();

@@ -694,8 +694,7 @@ namespace Rendario.TrainingApps.Common
 		private void player_TaskEnd(object sender, TaskStatusEventArgs e)
 		{
 			exerciseTimer.Enabled = false;
-			string str = Manager.LocaleManager["END_OF_EXERCISE"];
-			infoLabel.Text = str;
+			infoLabel.Text = Manager.LocaleManager["END_OF_EXERCISE"];
 			infoText = InfoText.EndOfExercise;
 
 			scoreLabel.Text = string.Format("{0}/{1}", player.Score, player.TotalScore);
@@ -803,8 +802,7 @@ namespace Rendario.TrainingApps.Common
 
 				case UICommands.AnimateMove:
 				{
-					Move mv = (Move)e.Data;
-					board.AnimateMove(mv);
+					board.AnimateMove((Move)e.Data);
 					break;
 				}
 
@@ -856,8 +854,7 @@ namespace Rendario.TrainingApps.Common
 
 							case Player.Tags.PromptItemKinds.Markers:
 							{
-								string str = (string)item.data;
-								Marker [] markers = Marker.ParseString(str);
+								Marker [] markers = Marker.ParseString((string)item.data);
 
 								foreach (Marker marker in markers)
 								{
