@@ -19,7 +19,7 @@ namespace Rendario.TrainingApps.Common
 			queue = new ArrayList();
 			this.maxLen = maxLen;
 
-			Restart(0);
+			Restart(PlayerColor.White);
 		}
 
 		public void Restart(int startColor)
@@ -43,7 +43,7 @@ namespace Rendario.TrainingApps.Common
 			}
 
 			string s1;
-			if(curColor == 0)
+			if(curColor == PlayerColor.White)
 				s1 = string.Format("{0}.{1}", moveNumber, s);
 			else
 			{
@@ -62,7 +62,7 @@ namespace Rendario.TrainingApps.Common
 
 		public void RemoveLastMove()
 		{
-			if(curColor == 0)
+			if(curColor == PlayerColor.White)
 			{
 				moveNumber--;
 				movesInQueue--;

@@ -103,7 +103,7 @@ namespace Rendario.TrainingApps.Common
 			get { return options; }
 			set 
 			{
-				board.InvertBoard = (exercisePlayer == 1 && value.PlayerOptions.InvertBoard);
+				board.InvertBoard = (exercisePlayer == PlayerColor.Black && value.PlayerOptions.InvertBoard);
                 board.ShowHighlighted = value.PlayerOptions.ShowHighlighted;
                     
 				options = value;
@@ -248,7 +248,7 @@ namespace Rendario.TrainingApps.Common
 			Nota pos = new Nota();
 			pos.SetStartPosition();
 			board.Position = pos;
-			exercisePlayer = 0;
+			exercisePlayer = PlayerColor.White;
 
 			player = new XMLPlayer();
             player.TaskStart += new TaskStatusEventHandler(player_TaskStart);
@@ -308,7 +308,7 @@ namespace Rendario.TrainingApps.Common
 
             exercisePlayer = pos.Player;
             board.Markers = null;
-            board.InvertBoard = (options.PlayerOptions.InvertBoard && exercisePlayer == 1);
+            board.InvertBoard = (options.PlayerOptions.InvertBoard && exercisePlayer == PlayerColor.Black);
             if (taskManager.TaskMode == TaskMode.Theory)
             {
                 if (options.PlayerOptions.BoardSize == BoardSize.Large)
@@ -772,7 +772,7 @@ namespace Rendario.TrainingApps.Common
 			{
 				board.Locked = false;
 
-				if (board.Position.Player == 0)
+				if (board.Position.Player == PlayerColor.White)
 				{
 					infoLabel.Text = Manager.LocaleManager["WHITE_TO_MOVE"];
 					infoText = InfoText.WhiteToMove;
