@@ -74,8 +74,8 @@ namespace Rendario.TrainingApps.Common
 
 		private void FillComboBoxes()
 		{
-			short minDiff = 32767;
-			short maxDiff = -32768;
+			short minDiff = Int16.MaxValue;
+			short maxDiff = Int16.MinValue;
 			for(int i=0; i<contentManager.CourseCount; i++) 
 			{
 				short tempMinDiff = contentManager.GetCourse(i).MinDifficulty;
