@@ -26,13 +26,16 @@ namespace Rendario.Chess.Gamer {
 			epdEntries=new ArrayList();
 			count=0;
 			StreamReader sr = File.OpenText(filename);
-			for (string s;(s=sr.ReadLine())!=null;) {
-				EPDEntry en = new EPDEntry(s);
-				if (reader!=null) reader(en);
-				else epdEntries.Add(en);
-				count++;
+			try {
+				for (string s;(s=sr.ReadLine())!=null;) {
+					EPDEntry en = new EPDEntry(s);
+					if (reader!=null) reader(en);
+					else epdEntries.Add(en);
+					count++;
+				}
+			} finally {
+				sr.Close();
 			}
-			sr.Close();
 		}
 
 		public int Count {

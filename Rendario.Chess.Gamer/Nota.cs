@@ -48,6 +48,7 @@ namespace Rendario.Chess.Gamer
 
 		public override void ResetCommented() {			
 			base.ResetCommented();
+			resultStr=null;
 			if(tags!=null) {
 				tags.Clear();
 				tags.Add("Setup","0");
@@ -101,7 +102,7 @@ namespace Rendario.Chess.Gamer
 		}
 
 		public void LnWritePGN(int start,int end,int moveNumber) {
-			Stack vars=new Stack();
+			Queue vars=new Queue();
 			int n=moveNumber;
 			bool fst=true;
 
@@ -110,7 +111,7 @@ namespace Rendario.Chess.Gamer
 				Move mv=(Move)MS[i];
 				if(mv.SqPc==OpenBracketSqPc) {
 					int var_close=FindAccordingBracket(i);
-					vars.Push(new Point(i,var_close));
+					vars.Enqueue(new Point(i,var_close));
 					i=var_close;
 					continue;
 				}
@@ -124,7 +125,7 @@ namespace Rendario.Chess.Gamer
 
 				// scan for variants (if need write comments here)
 				while(vars.Count>0) {
-					Point vbounds=(Point)vars.Pop();
+					Point vbounds=(Point)vars.Dequeue();
 
 					AppendWriter("( ");					
 					LnWritePGN(vbounds.X+1,vbounds.Y-1,n);
@@ -150,7 +151,7 @@ namespace Rendario.Chess.Gamer
 
 			LnWritePGN(1,MaxCounter-1, MovesOffset+1);
 
-			AppendWriter("*");
+			AppendWriter(resultStr!=null?resultStr:"*");
 
 			CloseWriter();
 		}						
@@ -306,10 +307,10 @@ namespace Rendario.Chess.Gamer
 						if(fen) { // if we have FEN - we can find out offset
 							// get int number (there maybe more than one digit in that number)
 							int j=i;
-							for(;Char.IsDigit(str[j]);j++);								
+							for(;j<str.Length && Char.IsDigit(str[j]);j++);								
 							int n=Convert.ToInt32(str.Substring(i,j-i)); // num of moves
 							int dots=0; // how much "." signs there were afterwise
-							while(str[j++]=='.') dots++;
+							while(j<str.Length && str[j++]=='.') dots++;
 
 							if(dots==1) MovesOffset=2*(n-1);
 							else if(dots>1) MovesOffset=2*(n-1)+1;
@@ -641,6 +642,12 @@ namespace Rendario.Chess.Gamer
 						while(j!=to && g.Board[j]==0) j+=step;
 
 						if(j==to) {
+							// a pinned figure can't go there
+							byte taken=g.Board[to];
+							g.Board[from]=0; g.Board[to]=pc;
+							bool pinned=g.IsSqAttacked(figure==Figures.King?to:g.Place[15+myColor],(byte)other,Figures.King);
+							g.Board[from]=pc; g.Board[to]=taken;
+							if(pinned) continue;
 							if(result==ErrorType.Ok) {
 								if(mv.Piece!=Figures.Pawn) return ErrorType.Wait;
 								if(c_0=='B') { // B-bishop B-pawn, Ph5 xg6

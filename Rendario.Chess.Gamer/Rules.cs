@@ -526,14 +526,14 @@ namespace Rendario.Chess.Gamer
 		}
 
 		/// <summary>
-		/// Determines, whether the current player
+		/// Determines, whether the given player
 		/// is checked
 		/// </summary>
 		/// <param name="pl">Player to check</param>
 		/// <returns>Flag (bool)</returns>
 		public bool IsPlayerCheck (byte pl)
 		{
-			int i = 15+16*player;
+			int i = 15+16*pl;
 
 			if ((piece[i]&7) != Figures.King) return false;
 

@@ -13,7 +13,7 @@ namespace Rendario.Chess.Gamer {
 
 		public static Point ByteToColRow(byte b, bool invert) {
 			Point P = ByteToColRow(b);
-			if (!invert)return P;
+			if (!invert || P.X<0)return P;
 			return new Point(7-P.X,7-P.Y);
 		}
 

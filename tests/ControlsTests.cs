@@ -94,6 +94,8 @@ namespace Rendario.Tests
 				b.InvertBoard = true;
 				Same(Color.White, b.Shot().GetPixel(3 * Cell + 1 + Cell / 2, Cell + 5));
 				Same(Color.Black, At(b, "e7", Cell / 2, 4));
+				// an off-board square stays off the inverted board
+				Assert.Equal(new Point(-1, -1), Utils.ByteToColRow(0x88, true));
 			}
 		}
 

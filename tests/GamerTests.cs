@@ -113,6 +113,10 @@ namespace Rendario.Tests
 			r.MakeMove(mv);
 			r.FormMateFlags(ref mv);
 			Assert.True(mv.FStaleMate);
+			// the check of either side, whoever is to move
+			r = Fen("4k3/8/8/8/8/8/K7/4R3 w - -");
+			Assert.True(r.IsPlayerCheck(PlayerColor.Black));
+			Assert.False(r.IsPlayerCheck(PlayerColor.White));
 		}
 
 		const string Pgn = "[Event \"Test\"]\n[White \"A\"]\n\n1. e4 {%16<task/>} e5 (1... c5 2. Nf3 (2. c3) d6) 2. Nf3 {good} Nc6\n3. Bb5 a6 *\n\n"
@@ -163,6 +167,11 @@ namespace Rendario.Tests
 			Assert.Equal(ErrorType.Invalid, n.ReadNextPGN());
 			Assert.Equal(ErrorType.EOF, n.ReadNextPGN());
 			n.ClosePGNFile();
+			// variants at one move keep their order, the result is kept, a line may end after a move number
+			n = ReadPgn("[Event \"Two\"]\n\n1. e4 e5 (1... c5) (1... d5) 2. Nf3 1-0\n");
+			n.SavePGN(file);
+			Assert.Contains("1.e4 e5 ( 1...c5 ) ( 1...d5 ) 2.Nf3 1-0", File.ReadAllText(file));
+			Assert.Equal("( 0-0 Kd7 ) ", ReadPgn("[FEN \"4k3/8/8/8/8/8/8/4K2R w K - 0 1\"]\n\n1.\nO-O Kd7 *\n").MSString);
 
 			// moves in short notation against the position
 			Move mv = new Move();
@@ -171,6 +180,12 @@ namespace Rendario.Tests
 			Assert.Equal(ErrorType.Wait, Nota.PGNMove(g, "Nd2", ref mv));
 			Assert.Equal(ErrorType.Ok, Nota.PGNMove(g, "Nfd2", ref mv));
 			Assert.Equal(Sq("f1"), mv.OldPos);
+			// a pinned figure needs no disambiguation
+			Generator p = new Generator();
+			p.LoadFEN("4k3/8/8/b7/8/2N5/8/4K1N1 w - -");
+			Assert.Equal(ErrorType.Ok, Nota.PGNMove(p, "Ne2", ref mv));
+			Assert.Equal(Sq("g1"), mv.OldPos);
+			Assert.Equal(Figures.WKnight, p.Board[Sq("c3")]);
 			Assert.Equal(ErrorType.Ok, Nota.PGNMove(g, "exd6", ref mv));
 			Assert.True(mv.FCaptured);
 			Assert.Equal(ErrorType.Ok, Nota.PGNMove(g, "b8=Q", ref mv));
@@ -261,6 +276,10 @@ namespace Rendario.Tests
 			EPDEntryObsolete o = new EPDEntryObsolete("4k3/8/8/8/8/8/8/4K1N1 w - - bm Ng1f3; points 5;");
 			Assert.True(o.IsRightMove(Sq("g1"), Sq("f3")));
 			Assert.Equal(5, o.Points);
+
+			// a reader that fails leaves the file closed
+			Assert.Throws<InvalidOperationException>(delegate { new EPDFile(file, delegate(EPDEntry en) { throw new InvalidOperationException(); }); });
+			new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 		}
 
 		static Element El(ElementType type, byte piece, string from, string to, string text)
