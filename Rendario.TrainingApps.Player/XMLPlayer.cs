@@ -310,7 +310,7 @@ namespace Rendario.TrainingApps.Player
 
 			// Add current element
 			xmlDoc = xmlDoc.TrimStart( "\n\t".ToCharArray() ).TrimEnd("\n\t".ToCharArray());
-			MemoryStream s = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(xmlDoc));
+			MemoryStream s = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlDoc));
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.Load(s);

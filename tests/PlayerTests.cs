@@ -102,14 +102,14 @@ namespace Rendario.Tests
 		[Fact]
 		public void QuestionsAskAndTakeAnswers()
 		{
-			Ui ui = new Ui("1. e4 {%17<start id='q1' totalscore='4'/>} {%17<question kind='select' text='Which?'>" +
+			Ui ui = new Ui("1. e4 {%17<start id='q1' totalscore='4'/>} {%17<question kind='select' text='Which? Какой?'>" +
 				"<answer value='d4'/><answer value='e4' right='true'/></question>} " +
 				"{%17<question text='Reply?'><answer value='e5' right='true'/></question>} e5 *");
 			ui.Start();
 			Assert.Equal("start q1, BoardRedraw, question?", ui.Take());
 			QuestionEventArgs q = (QuestionEventArgs)ui.Asked;
 			Assert.Equal(QuestionKinds.Select, q.Kind);
-			Assert.Equal("Which?", q.Text);
+			Assert.Equal("Which? Какой?", q.Text);
 			Assert.Equal(new string[] { "d4", "e4" }, q.Answers);
 			ui.Answer(new QuestionInfo(0));
 			Assert.Equal("HidePrompts, Wrong, HidePrompts, ShowRightAnswer, question?", ui.Take());
