@@ -33,7 +33,7 @@ namespace Rendario.Utility
 			set	
 			{ 
 				if (activeUser == value) return;
-				if (users.ContainsKey(value)) activeUser = value; 
+				if (value != null && users.ContainsKey(value)) activeUser = value; 
 				else activeUser = null	;
 			}
 		}

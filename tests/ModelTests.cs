@@ -99,6 +99,8 @@ namespace Rendario.Tests
 			reloaded.ActiveUser = "ann";
 			Assert.Equal(Status(7, 1), reloaded.ActiveUserStats.Statistics[0][2]);
 			Assert.Equal(-1, reloaded.ActiveUserStats.Statistics[0][3].Score);
+			reloaded.ActiveUser = null;
+			Assert.Null(reloaded.ActiveUserData);
 		}
 
 		[Fact]
