@@ -93,6 +93,7 @@ namespace Rendario.Controls
 			Brush brush = new SolidBrush(BackColor);
 			g.FillRegion(brush, region);
 			brush.Dispose();
+			region.Dispose();
 
 			// draw border
 			g.DrawRectangle(blackPen, 0, 0, ClientRectangle.Width - 1, ClientRectangle.Height - 1);

@@ -295,6 +295,7 @@ namespace Rendario.Controls
 			pcsBitmap.Dispose();
 			pcsBitmap = copy;
 			pcsSize = pcsBitmap.Height;
+			if (imgAttr != null) imgAttr.Dispose();
 			imgAttr = new ImageAttributes();
 			imgAttr.SetColorKey(pcsBitmap.GetPixel(0, 0), pcsBitmap.GetPixel(0, 0));
 			
@@ -309,6 +310,8 @@ namespace Rendario.Controls
 				if (brdBitmap != null) brdBitmap.Dispose();
 				if (pcsBitmap != null) pcsBitmap.Dispose();
 				if (buffer != null) buffer.Dispose();
+				if (buffer2 != null) buffer2.Dispose();
+				if (imgAttr != null) imgAttr.Dispose();
 				if (blinkTimer != null)
 				{
 					blinkTimer.Enabled = false;
@@ -322,6 +325,8 @@ namespace Rendario.Controls
 				brdBitmap = null;
 				pcsBitmap = null;
 				buffer = null;
+				buffer2 = null;
+				imgAttr = null;
 				blinkTimer = null;
 				animateTimer = null;
 			}
