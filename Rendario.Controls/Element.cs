@@ -75,6 +75,8 @@ namespace Rendario.Controls
 		private Font font;
 		// brush
 		private Brush brush;
+		// background of the selected element
+		private static Brush selectedBrush = new SolidBrush(Color.SkyBlue);
 		// individual fragments
 		private StringAndPos[] fragments;
 		// rectangle
@@ -156,7 +158,7 @@ namespace Rendario.Controls
 		/// <param name="g">Graphical context</param>
 		public override void Render(Graphics g)
 		{
-			if (selected) g.FillRegion(new SolidBrush(Color.SkyBlue), region);
+			if (selected) g.FillRegion(selectedBrush, region);
 			foreach (StringAndPos fragment in fragments)
 				g.DrawString(fragment.Text, font, brush, fragment.X, fragment.Y);
 		}
