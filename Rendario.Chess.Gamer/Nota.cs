@@ -645,7 +645,7 @@ namespace Rendario.Chess.Gamer
 							// a pinned figure can't go there
 							byte taken=g.Board[to];
 							g.Board[from]=0; g.Board[to]=pc;
-							bool pinned=g.IsSqAttacked(figure==Figures.King?to:g.Place[15+myColor],(byte)other,Figures.King);
+							bool pinned=figure!=Figures.King && g.IsSqAttacked(g.Place[15+myColor],(byte)other,Figures.Queen);
 							g.Board[from]=pc; g.Board[to]=taken;
 							if(pinned) continue;
 							if(result==ErrorType.Ok) {
